@@ -6,6 +6,7 @@ using System.Linq;
 public class CLocalization : MonoBehaviour
 {
 	public static CLocalization instance = null;
+	public enum InstanceID { JOB_OFFER_POPUP = 328000 }
 	
 	public string activeLanguage;
 	public Dictionary<int, bool> contentGroups = new Dictionary<int, bool>();
@@ -102,5 +103,11 @@ public class CLocalization : MonoBehaviour
 		}	
 		
 		return string.Empty;
+	}
+
+	public string GetStringWithID(EStringID id, string defaultText)
+	{
+		string text = GetStringWithID((int)id);
+		return text.Equals(string.Empty) ? defaultText : text;
 	}
 }

@@ -1,0 +1,8 @@
+public enum LoadingStep
+{
+	NONE,
+	SHOW_LANGUAGE,
+	START_ANIM,
+	ANIM_STARTED,
+	START_LOADING
+}

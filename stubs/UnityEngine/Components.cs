@@ -1,0 +1,355 @@
+// Stand-in for the Unity engine's assets and built-in components: placeholder assets (no art here), Animator and
+// legacy Animation with timed states and builder-registered animation events, audio, camera, particles, and 2D physics
+// (a Rigidbody2D turns its transform each frame and slows by its angular drag; OverlapPoint finds colliders by bounds).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public class Sprite : Object
+	{
+		public Texture2D texture = new Texture2D(1, 1);
+		public Rect rect = new Rect(0, 0, 100, 100);
+		public Bounds bounds = new Bounds(Vector3.zero, Vector3.one);
+		public float pixelsPerUnit = 100f;
+	}
+	public class Texture : Object { public int width, height; }
+	public class Texture2D : Texture
+	{
+		Color pixel = Color.white;
+		public Texture2D() : this(1, 1) { }
+		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+		public void ReadPixels(Rect source, int x, int y) { }
+		public void Apply() { }
+		public Color GetPixel(int x, int y) { return pixel; }
+		public void SetPixel(int x, int y, Color c) { pixel = c; }
+	}
+	public class AudioClip : Object { public float length = 1f; public int frequency = 44100; }
+	public class Font : Object { }
+	public class Material : Object { public Color color = Color.white; }
+	public class RuntimeAnimatorController : Object { }
+
+	/// <summary>Timed animation states shared by Animator and Animation.</summary>
+	public class StateClock
+	{
+		readonly Dictionary<string, float> lengths = new Dictionary<string, float>();
+		readonly Dictionary<string, List<Action>> events = new Dictionary<string, List<Action>>();
+		internal string state = string.Empty;
+		internal float elapsed;
+		internal bool playing, fired;
+
+		internal float Length(string s) { float l; return lengths.TryGetValue(s, out l) ? l : 0.5f; }
+		internal void SetLength(string s, float l) { lengths[s] = l; }
+		internal void AddEvent(string s, Action a)
+		{
+			if (!events.ContainsKey(s)) events[s] = new List<Action>();
+			events[s].Add(a);
+		}
+		internal void Start(string s) { state = s; elapsed = 0; playing = true; fired = false; }
+		internal void Tick(float dt, float speed)
+		{
+			if (!playing) return;
+			elapsed += dt * speed;
+			if (elapsed >= Length(state) && !fired)
+			{
+				fired = true;
+				playing = false;
+				List<Action> list;
+				if (events.TryGetValue(state, out list)) foreach (Action a in list.ToList()) a();
+			}
+		}
+		internal void CopyFrom(StateClock o)
+		{
+			foreach (KeyValuePair<string, float> kv in o.lengths) lengths[kv.Key] = kv.Value;
+		}
+	}
+
+	public struct AnimatorStateInfo
+	{
+		internal string name;
+		public float normalizedTime;
+		public float length;
+		public bool IsName(string n) { return name == n || (name != null && name.EndsWith("." + n)); }
+	}
+
+	public class Animator : Behaviour
+	{
+		internal StateClock clock = new StateClock();
+		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+		public float speed = 1f;
+		public RuntimeAnimatorController runtimeAnimatorController = new RuntimeAnimatorController();
+
+		public Animator() { Engine.onFrame += Tick; }
+		void Tick()
+		{
+			if (destroyed) { Engine.onFrame -= Tick; return; }
+			if (isActiveAndEnabled) clock.Tick(Time.deltaTime, speed);
+		}
+
+		/// <summary>Builder: how long a state lasts (else 0.5 s).</summary>
+		public void SetLength(string state, float seconds) { clock.SetLength(state, seconds); }
+		/// <summary>Builder: an animation event of that state's clip, run when the state ends.</summary>
+		public void AddEvent(string state, Action action) { clock.AddEvent(state, action); }
+		/// <summary>The state last played.</summary>
+		public string currentState { get { return clock.state; } }
+
+		public void Play(string state, int layer = -1, float normalizedTime = 0f) { clock.Start(state); }
+		public void Play(int hash) { }
+		public void CrossFade(string state, float duration, int layer = -1) { clock.Start(state); }
+		public void SetTrigger(string name) { parameters[name] = true; }
+		public void ResetTrigger(string name) { parameters.Remove(name); }
+		public void SetBool(string name, bool v) { parameters[name] = v; }
+		public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && (bool)v; }
+		public void SetFloat(string name, float v) { parameters[name] = v; }
+		public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) ? (float)v : 0f; }
+		public void SetInteger(string name, int v) { parameters[name] = v; }
+		public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) ? (int)v : 0; }
+		public void Rebind() { }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
+		{
+			float len = clock.Length(clock.state);
+			return new AnimatorStateInfo { name = clock.state, length = len, normalizedTime = len > 0 ? clock.elapsed / len : 1f };
+		}
+	}
+
+	public enum WrapMode { Default, Once, Loop, PingPong, ClampForever }
+	public enum PlayMode { StopSameLayer, StopAll }
+
+	public class AnimationClip : Object { public float length = 0.5f; public WrapMode wrapMode; }
+
+	public class Animation : Behaviour
+	{
+		internal StateClock clock = new StateClock();
+		public AnimationClip clip;
+		public bool playAutomatically = true;
+		public WrapMode wrapMode;
+
+		public Animation() { Engine.onFrame += Tick; }
+		void Tick()
+		{
+			if (destroyed) { Engine.onFrame -= Tick; return; }
+			if (isActiveAndEnabled) clock.Tick(Time.deltaTime, 1f);
+		}
+		public void SetLength(string state, float seconds) { clock.SetLength(state, seconds); }
+		public void AddEvent(string state, Action action) { clock.AddEvent(state, action); }
+		public string currentState { get { return clock.state; } }
+		public bool Play() { clock.Start(clip != null ? clip.name : string.Empty); return true; }
+		public bool Play(string state, PlayMode mode = PlayMode.StopSameLayer) { clock.Start(state); return true; }
+		public void CrossFade(string state, float fade = 0.3f) { clock.Start(state); }
+		public void Stop() { clock.playing = false; }
+		public void Stop(string state) { if (clock.state == state) clock.playing = false; }
+		public bool isPlaying { get { return clock.playing; } }
+		public bool IsPlaying(string state) { return clock.playing && clock.state == state; }
+		public void Rewind() { clock.elapsed = 0; }
+	}
+
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public float volume = 1f;
+		public float pitch = 1f;
+		public bool loop;
+		public bool mute;
+		public bool playOnAwake;
+		public float time;
+		bool playing, paused;
+		public bool isPlaying
+		{
+			get
+			{
+				if (playing && !paused && !loop && clip != null && time >= clip.length) playing = false;
+				return playing && !paused;
+			}
+		}
+		public AudioSource() { Engine.onFrame += Tick; }
+		void Tick()
+		{
+			if (destroyed) { Engine.onFrame -= Tick; return; }
+			if (playing && !paused) time += Time.deltaTime;
+		}
+		public void Play() { playing = true; paused = false; time = 0; }
+		public void Play(ulong delaySamples) { Play(); }
+		public void PlayOneShot(AudioClip c, float v = 1f) { }
+		public void Stop() { playing = false; paused = false; time = 0; }
+		public void Pause() { paused = true; }
+		public void UnPause() { paused = false; }
+	}
+
+	public class AudioListener : Behaviour { public static float volume = 1f; public static bool pause; }
+
+	public class Camera : Behaviour
+	{
+		public bool orthographic = true;
+		public float orthographicSize = 6.4f;
+		public Color backgroundColor;
+		public int cullingMask = -1;
+		public float depth;
+		public static Camera main
+		{
+			get
+			{
+				Camera[] all = FindObjectsOfType<Camera>();
+				return all.FirstOrDefault(c => c.CompareTag("MainCamera")) ?? all.FirstOrDefault();
+			}
+		}
+		float UnitsPerPixel { get { return orthographicSize * 2f / Screen.height; } }
+		public Vector3 ScreenToWorldPoint(Vector3 p)
+		{
+			Vector3 c = transform.position;
+			return new Vector3(c.x + (p.x - Screen.width / 2f) * UnitsPerPixel, c.y + (p.y - Screen.height / 2f) * UnitsPerPixel, p.z + c.z);
+		}
+		public Vector3 WorldToScreenPoint(Vector3 p)
+		{
+			Vector3 c = transform.position;
+			return new Vector3((p.x - c.x) / UnitsPerPixel + Screen.width / 2f, (p.y - c.y) / UnitsPerPixel + Screen.height / 2f, p.z - c.z);
+		}
+	}
+
+	public class Renderer : Component
+	{
+		public bool enabled = true;
+		public int sortingOrder;
+		public string sortingLayerName = "Default";
+		public Material material = new Material();
+		public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }
+	}
+
+	public class SpriteRenderer : Renderer
+	{
+		public Sprite sprite;
+		public Color color = Color.white;
+		public bool flipX, flipY;
+	}
+
+	public class ParticleSystem : Component
+	{
+		public struct EmissionModule
+		{
+			internal ParticleSystem system;
+			public bool enabled { get { return system.emitting; } set { system.emitting = value; } }
+			public float rateOverTimeMultiplier { get; set; }
+		}
+		public struct MainModule
+		{
+			internal ParticleSystem system;
+			public bool loop { get; set; }
+			public float duration { get; set; }
+			public float simulationSpeed { get; set; }
+		}
+		internal bool emitting = true;
+		bool playing;
+		public EmissionModule emission { get { return new EmissionModule { system = this }; } }
+		public MainModule main { get { return new MainModule { system = this }; } }
+		public bool isPlaying { get { return playing; } }
+		public bool isEmitting { get { return playing && emitting; } }
+		public void Play(bool withChildren = true) { playing = true; }
+		public void Stop(bool withChildren = true) { playing = false; }
+		public void Pause(bool withChildren = true) { playing = false; }
+		public void Clear(bool withChildren = true) { }
+		public void Emit(int count) { }
+		public void Simulate(float t, bool withChildren = true, bool restart = true) { }
+	}
+
+	public enum ForceMode2D { Force, Impulse }
+	public enum RigidbodyType2D { Dynamic, Kinematic, Static }
+
+	public class Rigidbody2D : Component
+	{
+		public float angularVelocity;
+		public float angularDrag = 0.05f;
+		public float inertia = 1f;
+		public float mass = 1f;
+		public Vector2 velocity;
+		public float gravityScale = 1f;
+		public bool isKinematic;
+		public RigidbodyType2D bodyType;
+
+		public Rigidbody2D() { Engine.onFrame += Tick; }
+		void Tick()
+		{
+			if (destroyed) { Engine.onFrame -= Tick; return; }
+			if (!gameObject.activeInHierarchy) return;
+			float dt = Time.deltaTime;
+			float before = transform.localEulerAngles.z;
+			transform.Rotate(0, 0, angularVelocity * dt);
+			angularVelocity *= 1f / (1f + dt * angularDrag);
+			Physics2D.Sweep(this, before, transform.localEulerAngles.z);
+		}
+		/// <summary>An impulse torque changes the angular velocity by torque / inertia (in degrees per second).</summary>
+		public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force)
+		{
+			float dv = torque / Mathf.Max(inertia, 1e-4f) * Mathf.Rad2Deg;
+			angularVelocity += mode == ForceMode2D.Impulse ? dv : dv * Time.fixedDeltaTime;
+		}
+		public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force) { velocity += f / Mathf.Max(mass, 1e-4f); }
+	}
+
+	public class Collider2D : Behaviour
+	{
+		public Vector2 offset;
+		public bool isTrigger;
+		/// <summary>Size in world units around the transform's position (set by the builder).</summary>
+		public Vector2 size = Vector2.one;
+		public Bounds bounds { get { return new Bounds(transform.position + (Vector3)offset, Vector3.Scale(size, transform.lossyScale)); } }
+		public bool OverlapPoint(Vector2 p) { return isActiveAndEnabled && bounds.Contains(p); }
+	}
+	public class BoxCollider2D : Collider2D { }
+	public class CircleCollider2D : Collider2D { public float radius = 0.5f; }
+	public class PolygonCollider2D : Collider2D { public Vector2[] points = new Vector2[0]; }
+
+	public class Collision2D
+	{
+		public Collider2D collider { get; internal set; }
+		public Collider2D otherCollider { get; internal set; }
+		public GameObject gameObject { get { return collider.gameObject; } }
+		public Rigidbody2D rigidbody { get; internal set; }
+	}
+
+	public static class Physics2D
+	{
+		public static Collider2D OverlapPoint(Vector2 point)
+		{
+			return Object.FindObjectsOfType<Collider2D>().LastOrDefault(c => c.OverlapPoint(point));
+		}
+
+		/// <summary>
+		/// A turning body's colliders (its children) pass by the other enabled colliders: each crossing of another
+		/// collider's angle around the body's centre is a collision, sent as OnCollisionEnter2D to both sides.
+		/// </summary>
+		internal static void Sweep(Rigidbody2D body, float before, float after)
+		{
+			if (Math.Abs(after - before) < 1e-4f) return;
+			Vector3 centre = body.transform.position;
+			Collider2D[] mine = body.GetComponentsInChildren<Collider2D>();
+			foreach (Collider2D other in Object.FindObjectsOfType<Collider2D>())
+			{
+				if (!other.isActiveAndEnabled || mine.Contains(other)) continue;
+				Vector3 d = other.transform.position - centre;
+				float target = Mathf.Atan2(d.y, d.x) * Mathf.Rad2Deg;
+				foreach (Collider2D c in mine)
+				{
+					if (!c.isActiveAndEnabled) continue;
+					float baseAngle = Mathf.Atan2(c.transform.localPosition.y, c.transform.localPosition.x) * Mathf.Rad2Deg;
+					if (Crossed(baseAngle + before, baseAngle + after, target))
+					{
+						Collision2D hit = new Collision2D { collider = c, otherCollider = other, rigidbody = body };
+						foreach (MonoBehaviour mb in other.GetComponents<MonoBehaviour>()) Engine.Send(mb, "OnCollisionEnter2D", hit);
+						Collision2D back = new Collision2D { collider = other, otherCollider = c, rigidbody = body };
+						foreach (MonoBehaviour mb in c.GetComponents<MonoBehaviour>()) Engine.Send(mb, "OnCollisionEnter2D", back);
+					}
+				}
+			}
+		}
+
+		static bool Crossed(float a, float b, float target)
+		{
+			float delta = Mathf.Repeat(b - a + 180f, 360f) - 180f;
+			float rel = Mathf.Repeat(target - a + 180f, 360f) - 180f;
+			return delta > 0 ? rel > 0 && rel <= delta : rel < 0 && rel >= delta;
+		}
+	}
+
+	public class Canvas : Behaviour { public int sortingOrder; public bool overrideSorting; }
+	public class CanvasGroup : Behaviour { public float alpha = 1f; public bool interactable = true; public bool blocksRaycasts = true; }
+}
