@@ -450,7 +450,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// <summary>Fills every null serialized field of every script in the scene being built.</summary>
+		/// <summary>Fills every null serialized field (each array or list slot gets an object of its own) of every script in the scene being built.</summary>
 		public static void Wire()
 		{
 			wired = true;
@@ -486,14 +486,14 @@ namespace UnityEngine
 					{
 						Type et = f.FieldType.GetElementType();
 						Array a = (Array)v ?? Array.CreateInstance(et, 0);
-						for (int i = 0; i < a.Length; i++) if (IsMissing(a.GetValue(i))) a.SetValue(Make(et, f.Name + i, owner, depth), i);
+						for (int i = 0; i < a.Length; i++) if (IsMissing(a.GetValue(i))) a.SetValue(Make(et, f.Name + i, owner, depth, true), i);
 						f.SetValue(target, a);
 					}
 					else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))
 					{
 						IList l = (IList)v ?? (IList)Activator.CreateInstance(f.FieldType);
 						Type et = f.FieldType.GetGenericArguments()[0];
-						for (int i = 0; i < l.Count; i++) if (IsMissing(l[i])) l[i] = Make(et, f.Name + i, owner, depth);
+						for (int i = 0; i < l.Count; i++) if (IsMissing(l[i])) l[i] = Make(et, f.Name + i, owner, depth, true);
 						f.SetValue(target, l);
 					}
 					else if (IsMissing(v))
@@ -509,13 +509,13 @@ namespace UnityEngine
 		static bool IsMissing(object v) { return v == null || (v is Object o && !o); }
 		static bool IsPlain(Type t) { return t.IsClass && t != typeof(string) && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !t.IsArray && t.GetConstructor(Type.EmptyTypes) != null && !typeof(IEnumerable).IsAssignableFrom(t); }
 
-		static object Make(Type t, string name, GameObject owner, int depth)
+		static object Make(Type t, string name, GameObject owner, int depth, bool slot = false)
 		{
 			if (t == typeof(string)) return string.Empty;
 			if (t == typeof(GameObject)) return Child(owner, name);
 			if (typeof(Component).IsAssignableFrom(t))
 			{
-				if (t.Assembly != typeof(Engine).Assembly)
+				if (t.Assembly != typeof(Engine).Assembly && !slot)
 				{
 					Component[] found = Engine.objects.Where(g => !g.destroyed && !g.isPrefab && g.scene == (Engine.buildingScene ?? Engine.activeScene))
 						.SelectMany(g => g.components).Where(t.IsInstanceOfType).ToArray();
