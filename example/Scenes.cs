@@ -8,8 +8,8 @@ using UnityEngine.UI;
 public static partial class Scenes
 {
 	static readonly string[] soundKeys = {
-		"BGM-Gameplay", "BGM-MatchTheMove", "Bonus-Highlight", "Bonus-Unhighlight", "Button-Click", "Chat-Incoming", "Clap",
-		"Correct", "Countdown", "CountdownGo", "Craft-Impact", "Craft-Success", "Crowd-Cheer", "HypeReward-Collect",
+		"BGM-MatchTheMove", "Bonus-Highlight", "Bonus-Unhighlight", "Button-Click", "Chat-Incoming", "Clap",
+		"Correct", "Countdown1", "Countdown2", "Countdown3", "CountdownGo", "Craft-Impact", "Craft-Success", "Crowd-Cheer", "HypeReward-Collect",
 		"HypeReward-Show", "JobOffer-Notification", "LoveBottle-Collect", "LoveBottle-Full", "Minigame-Notif",
 		"MinigameReward-Highlight", "MinigameReward-Popup", "Mission-Complete", "Page-Turn", "Spin-Tick", "Superstar",
 		"Time-Up", "Transition", "TravelAnimation-TakeOff", "Wrong", "Comic-Page1", "Comic-Page2" };

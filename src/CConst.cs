@@ -77,6 +77,7 @@ public class CConst : MonoBehaviour {
 	public static string externalPath = string.Empty;
 
 	// Others
+	public const int cSecondPerMinute = 60, cSecondPerHour = 3600;
 	public float minDragThreshold;
 	public float quickTapGap;
 	public int quickTapCountToShow;

@@ -11,6 +11,7 @@ using UnityEngine.UI;
 public class CTutorial : MonoBehaviour, IPermanentData {
 	// SINGLETON
 	public static CTutorial instance = null;
+	public enum TUTORIAL { SHOW_JOB_OFFER = 4119 }
 
 	private Dictionary<int, CTutorialProgress> tutorialDict = new Dictionary<int, CTutorialProgress>();
 	private List<int> uncompletedTutorialGroups = new List<int>();

@@ -259,6 +259,9 @@ public class CUIMenuSpin : MonoBehaviour {
             spinRewardQueue.Enqueue(rewardKey);
         }
 
+        while (spinRewardQueue.Count > 0)
+            CBonus.instance.AddBonusFromJsON(DSpinRewardMaster.GetRewardJSON(spinRewardQueue.Dequeue()));
+
         UpdateInfoUI(rewardKey);
     }
 

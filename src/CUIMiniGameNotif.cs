@@ -63,6 +63,8 @@ public class CUIMiniGameNotif : MonoBehaviour
 
     private void Start()
     {
+        CMiniGame.Instance.ProcessSavedData();
+        CMiniGame.Instance.SaveData();
         SetMiniGameNotifEnabled(!PlayerPrefs.HasKey("HAS_PLAY_MINIGAME") && CanShowMiniGameNotif());
         RandomizeShowDuration();
 

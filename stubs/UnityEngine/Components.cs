@@ -30,38 +30,50 @@ namespace UnityEngine
 	public class Material : Object { public Color color = Color.white; }
 	public class RuntimeAnimatorController : Object { }
 
-	/// <summary>Timed animation states shared by Animator and Animation.</summary>
+	/// <summary>Timed animation states shared by Animator and Animation, with the events their clips fire.</summary>
 	public class StateClock
 	{
 		readonly Dictionary<string, float> lengths = new Dictionary<string, float>();
-		readonly Dictionary<string, List<Action>> events = new Dictionary<string, List<Action>>();
+		readonly Dictionary<string, List<KeyValuePair<float, Action>>> events = new Dictionary<string, List<KeyValuePair<float, Action>>>();
 		internal string state = string.Empty;
 		internal float elapsed;
-		internal bool playing, fired;
+		internal bool playing;
 
 		internal float Length(string s) { float l; return lengths.TryGetValue(s, out l) ? l : 0.5f; }
-		internal void SetLength(string s, float l) { lengths[s] = l; }
-		internal void AddEvent(string s, Action a)
+		internal StateClock Copy()
 		{
-			if (!events.ContainsKey(s)) events[s] = new List<Action>();
-			events[s].Add(a);
+			StateClock c = new StateClock();
+			foreach (KeyValuePair<string, float> kv in lengths) c.lengths[kv.Key] = kv.Value;
+			foreach (KeyValuePair<string, List<KeyValuePair<float, Action>>> kv in events) c.events[kv.Key] = kv.Value.ToList();
+			return c;
 		}
-		internal void Start(string s) { state = s; elapsed = 0; playing = true; fired = false; }
+		internal void SetLength(string s, float l) { lengths[s] = l; }
+		// time < 0: at the end of the clip.
+		internal void AddEvent(string s, float time, Action a)
+		{
+			if (!events.ContainsKey(s)) events[s] = new List<KeyValuePair<float, Action>>();
+			events[s].Add(new KeyValuePair<float, Action>(time, a));
+		}
+		internal void Start(string s) { state = s; elapsed = 0; playing = true; Fire(-1f, 0f); }
 		internal void Tick(float dt, float speed)
 		{
 			if (!playing) return;
-			elapsed += dt * speed;
-			if (elapsed >= Length(state) && !fired)
-			{
-				fired = true;
-				playing = false;
-				List<Action> list;
-				if (events.TryGetValue(state, out list)) foreach (Action a in list.ToList()) a();
-			}
+			float before = elapsed;
+			elapsed = Math.Min(elapsed + dt * speed, Length(state));
+			if (elapsed >= Length(state)) playing = false;
+			Fire(before, elapsed);
 		}
-		internal void CopyFrom(StateClock o)
+		void Fire(float before, float after)
 		{
-			foreach (KeyValuePair<string, float> kv in o.lengths) lengths[kv.Key] = kv.Value;
+			string s = state;
+			List<KeyValuePair<float, Action>> list;
+			if (!events.TryGetValue(s, out list)) return;
+			foreach (KeyValuePair<float, Action> e in list.ToList())
+			{
+				float t = e.Key < 0 ? Length(s) : e.Key;
+				if (t > before && t <= after || t == 0 && before < 0) e.Value();
+				if (state != s || elapsed < after) return;
+			}
 		}
 	}
 
@@ -90,14 +102,23 @@ namespace UnityEngine
 		/// <summary>Builder: how long a state lasts (else 0.5 s).</summary>
 		public void SetLength(string state, float seconds) { clock.SetLength(state, seconds); }
 		/// <summary>Builder: an animation event of that state's clip, run when the state ends.</summary>
-		public void AddEvent(string state, Action action) { clock.AddEvent(state, action); }
+		public void AddEvent(string state, Action action) { clock.AddEvent(state, -1f, action); }
+		/// <summary>Builder: an animation event at a time inside that state's clip.</summary>
+		public void AddEvent(string state, float time, Action action) { clock.AddEvent(state, time, action); }
+		/// <summary>Builder: the entry state, played each time the Animator's object becomes active.</summary>
+		public void SetDefaultState(string state) { defaultState = state; }
+		/// <summary>Builder: a transition from any state to that state when the trigger is set.</summary>
+		public void AddTrigger(string trigger, string state) { triggers[trigger] = state; }
+		internal string defaultState;
+		readonly Dictionary<string, string> triggers = new Dictionary<string, string>();
+		internal void Enabled() { if (defaultState != null) clock.Start(defaultState); }
 		/// <summary>The state last played.</summary>
 		public string currentState { get { return clock.state; } }
 
 		public void Play(string state, int layer = -1, float normalizedTime = 0f) { clock.Start(state); }
 		public void Play(int hash) { }
 		public void CrossFade(string state, float duration, int layer = -1) { clock.Start(state); }
-		public void SetTrigger(string name) { parameters[name] = true; }
+		public void SetTrigger(string name) { string st; if (triggers.TryGetValue(name, out st)) clock.Start(st); else parameters[name] = true; }
 		public void ResetTrigger(string name) { parameters.Remove(name); }
 		public void SetBool(string name, bool v) { parameters[name] = v; }
 		public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && (bool)v; }
@@ -132,7 +153,7 @@ namespace UnityEngine
 			if (isActiveAndEnabled) clock.Tick(Time.deltaTime, 1f);
 		}
 		public void SetLength(string state, float seconds) { clock.SetLength(state, seconds); }
-		public void AddEvent(string state, Action action) { clock.AddEvent(state, action); }
+		public void AddEvent(string state, Action action) { clock.AddEvent(state, -1f, action); }
 		public string currentState { get { return clock.state; } }
 		public bool Play() { clock.Start(clip != null ? clip.name : string.Empty); return true; }
 		public bool Play(string state, PlayMode mode = PlayMode.StopSameLayer) { clock.Start(state); return true; }

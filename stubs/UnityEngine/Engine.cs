@@ -105,6 +105,7 @@ namespace UnityEngine
 			if (was == now) return;
 			foreach (GameObject x in Tree(g).ToList())
 			{
+				if (now && x.activeInHierarchy) foreach (Animator an in x.components.OfType<Animator>()) an.Enabled();
 				foreach (MonoBehaviour mb in x.components.OfType<MonoBehaviour>().ToList())
 				{
 					if (now && x.activeInHierarchy)
@@ -184,18 +185,18 @@ namespace UnityEngine
 			{
 				if (!mb.started && Runs(mb)) { mb.started = true; Send(mb, "Start"); }
 			}
-			foreach (MonoBehaviour mb in Behaviours())
+			foreach (MonoBehaviour mb in live)
 			{
 				if (mb.started && Runs(mb)) Send(mb, "Update");
 			}
-			foreach (MonoBehaviour mb in Behaviours()) RunInvokes(mb);
-			foreach (MonoBehaviour mb in Behaviours()) RunRoutines(mb, false);
+			foreach (MonoBehaviour mb in live) RunInvokes(mb);
+			foreach (MonoBehaviour mb in live) RunRoutines(mb, false);
 			onFrame?.Invoke();
-			foreach (MonoBehaviour mb in Behaviours())
+			foreach (MonoBehaviour mb in live)
 			{
 				if (mb.started && Runs(mb)) Send(mb, "LateUpdate");
 			}
-			foreach (MonoBehaviour mb in Behaviours()) RunRoutines(mb, true);
+			foreach (MonoBehaviour mb in live) RunRoutines(mb, true);
 
 			foreach (KeyValuePair<Object, float> d in destroyQueue.ToList())
 			{
@@ -207,7 +208,16 @@ namespace UnityEngine
 		}
 
 		static bool Runs(MonoBehaviour mb) { return !mb.destroyed && mb.awoken && mb.enabledValue && mb.owner.activeInHierarchy; }
-		static List<MonoBehaviour> Behaviours() { return objects.Where(g => !g.destroyed && !g.isPrefab).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList(); }
+		static List<MonoBehaviour> Behaviours()
+		{
+			List<MonoBehaviour> list = new List<MonoBehaviour>();
+			foreach (GameObject g in objects)
+			{
+				if (g.destroyed || g.isPrefab) continue;
+				foreach (Component c in g.components) if (c is MonoBehaviour mb) list.Add(mb);
+			}
+			return list;
+		}
 
 		/// <summary>Sends a message to every live script (OnApplicationPause, OnApplicationQuit).</summary>
 		public static void Broadcast(string message, params object[] args)
@@ -328,6 +338,7 @@ namespace UnityEngine
 			finally { buildingScene = null; }
 			List<MonoBehaviour> wake = pendingAwake.ToList();
 			pendingAwake.Clear();
+			foreach (Animator an in Object.FindObjectsOfType<Animator>()) an.Enabled();
 			foreach (MonoBehaviour mb in wake)
 			{
 				if (!mb.destroyed && mb.owner.activeInHierarchy) Wake(mb);
@@ -406,6 +417,7 @@ namespace UnityEngine
 			if (map.TryGetValue(v, out m)) return m;
 			Type t = v.GetType();
 			if (v is Object || t.IsPrimitive || t.IsEnum || v is string || v is Delegate) return v;
+			if (v is StateClock clock) return clock.Copy();
 			if (v is Array a)
 			{
 				Array n = Array.CreateInstance(t.GetElementType(), a.Length);

@@ -197,6 +197,8 @@ namespace UnityEngine.EventSystems
 		public GameObject pointerEnter;
 		public bool dragging;
 		public int clickCount = 1;
+		public Vector2 scrollDelta;
+		public bool IsScrolling() { return scrollDelta.sqrMagnitude > 0f; }
 		public PointerEventData(EventSystem system = null) { }
 	}
 

@@ -1,0 +1,8 @@
+public enum ArrowCircleStateEnum
+{
+	NONE,
+	SHOW,
+	SHOW_TRUE,
+	SHOW_FALSE,
+	HIDDEN
+}

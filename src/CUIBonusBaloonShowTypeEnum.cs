@@ -1,0 +1,5 @@
+public enum CUIBonusBaloonShowTypeEnum
+{
+    ALL,
+    HIGHLIGHT
+}

@@ -1,0 +1,5 @@
+public enum DancerStateEnum
+{
+	IDLE,
+	DANCING
+}

@@ -1,0 +1,8 @@
+public enum MTBPhaseEnum
+{
+	NONE,
+	DANCER_TURN,
+	PLAYER_TURN,
+	SCORING,
+	END_MINIGAME
+}

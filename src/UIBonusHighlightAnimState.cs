@@ -1,0 +1,9 @@
+public enum UIBonusHighlightAnimState {
+	DISABLED,
+	PRE_ENTRANCE,
+	ENTRANCE,
+	PRE_HIGHLIGHT,
+	HIGHLIGHT,
+	PRE_VANISH,
+	VANISH
+}

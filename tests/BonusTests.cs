@@ -1,0 +1,198 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class BonusTests
+{
+	// A player past the tutorial: the first run takes the finished tutorial as a cloud load would, then the game restarts.
+	static Host StartGameplay(int seed = 1)
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "bonus-" + System.Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"ACTIVE_LANGUAGE\":\"en\",\"COMIC_SHOWN\":1}");
+		Host h = WaitGameplay(Host.Start(dir));
+		CTutorial.instance.LoadCloudData(new Dictionary<string, string> { { "tutorialDict_100", "100|1011|1011|True|True" } });
+		CTutorial.instance.SaveData();
+		h.Do("quit");
+		Random.InitState(seed);
+		return WaitGameplay(Host.Start(dir));
+	}
+
+	static Host WaitGameplay(Host h)
+	{
+		for (int i = 0; i < 60 && CChat.instance == null; i++) h.Do("wait 1");
+		h.Do("wait 1");
+		return h;
+	}
+
+	static Host Restart(Host h)
+	{
+		CPermanentStorage.instance.SaveData();
+		h.Do("quit");
+		return WaitGameplay(Host.Start(Application.persistentDataPath));
+	}
+
+	[Fact]
+	public void TemporaryBonusRaisesRateShowsAndExpires()
+	{
+		Host h = StartGameplay();
+		double rate = CGame.instance.GetTapBonusRate();
+		CBonus.instance.AddBonusFromJsON("{\"source\":\"perk\",\"id\":\"perks01\",\"type\":\"bn-tap-up\",\"value\":1,\"duration\":10}");
+		Assert.Equal(rate + 1d, CGame.instance.GetTapBonusRate(), 6);
+		Assert.Equal(1d, CBonus.instance.perkBonusList["perks01"]);
+		Assert.True(Object.FindObjectOfType<CUIBonusHiglight>().gameObject.activeSelf);
+		h.Do("call CUIBonusBaloon.ShowBonusBaloon tap \"\"");
+		Assert.Equal("x2", CUIBonusBaloon.instance._bonusRects[0]._bonusText.text);
+		Assert.True(CUIBonusBaloon.instance._bonusRects[0].IsBonusTicking);
+
+		h = Restart(h);
+		Assert.Equal(rate + 1d, CGame.instance.GetTapBonusRate(), 6);
+		h.Do("wait 11");
+		Assert.Equal(rate, CGame.instance.GetTapBonusRate(), 6);
+		Assert.Equal(0d, CBonus.instance.perkBonusList["perks01"]);
+		Assert.Empty(CUIBonusNotification.instance.bonusNotificationList);
+	}
+
+	[Fact]
+	public void ChatShowsAfterIntervalAndAcceptAppliesIt()
+	{
+		Host h = StartGameplay();
+		h.Do("wait 100");
+		Assert.False(CChat.instance.uiChatScript.chatIcon.activeSelf);
+		h.Do("wait 25");
+		Assert.True(CChat.instance.uiChatScript.chatIcon.activeSelf);
+		h.Do("call CUIChat.ShowChatPopup");
+		CChatElement chat = CChat.instance.chatElement;
+		Assert.Contains(chat.personName, h.Do("show CUIChatPopup"));
+
+		double lovePoint = CGame.instance.lovePoint;
+		int gem = CGame.instance.gem;
+		h.Do("call CUIChatPopup.AcceptButtonPointerUp");
+		h.Do("wait 3");
+		Assert.False(CChat.instance.isShowPopup);
+		if (chat.uiBonusType == "lp+") Assert.True(CGame.instance.lovePoint > lovePoint);
+		else if (chat.uiBonusType == "lp-") Assert.True(CGame.instance.lovePoint <= lovePoint);
+		else if (chat.uiBonusType == "gem+") Assert.Equal(gem + (int)chat.effect, CGame.instance.gem);
+		else Assert.Equal(chat.effect, CBonus.instance.chatBonusList[chat.type], 6);
+
+		// the next chat comes after its interval, unless a showing job offer holds it back
+		h.Do("wait 125");
+		Assert.True(CChat.instance.uiChatScript.chatIcon.activeSelf || CJobOffer.instance.IsShowing());
+	}
+
+	[Fact]
+	public void ChatGemAcceptTakesGemsOrAsksToBuyAndDeclineAppliesNothing()
+	{
+		Host h = StartGameplay(3);
+		h.Do("wait 125");
+		h.Do("call CUIChat.ShowChatPopup");
+		CGame.instance.UpdateGemValue(-CGame.instance.gem);
+		h.Do("call CUIChatPopup.GemButtonPointerUp");
+		Assert.Equal("BuyGem", CUIMenu.instance.GetTopMostPopup());
+		h.Do("call CUIMenu.PopMenu");
+		h.Do("wait 1");
+
+		CGame.instance.UpdateGemValue(5);
+		h.Do("call CUIChatPopup.GemButtonPointerUp");
+		Assert.Equal(2, CGame.instance.gem);
+		h.Do("wait 1");
+		Assert.Equal(0, CUIMenu.instance.GetStackCount());
+
+		h.Do("wait 125");
+		h.Do("call CUIChat.ShowChatPopup");
+		int count = CUIBonusNotification.instance.bonusNotificationList.Count;
+		h.Do("call CUIChatPopup.DeclineButtonPointerUp");
+		h.Do("wait 3");
+		Assert.Equal(0, CUIMenu.instance.GetStackCount());
+		Assert.Equal(2, CGame.instance.gem);
+		Assert.Equal(count, CUIBonusNotification.instance.bonusNotificationList.Count);
+	}
+
+	[Fact]
+	public void JobOfferShowsAcceptsAndCountsDaily()
+	{
+		Host h = StartGameplay();
+		// a showing chat holds the offer back: the player declines chats meanwhile
+		for (int i = 0; i < 100 && !CJobOffer.instance.uiJobOfferScript.offerIcon.activeSelf; i++)
+		{
+			if (CChat.instance.uiChatScript.chatIcon.activeSelf)
+			{
+				h.Do("call CUIChat.ShowChatPopup");
+				h.Do("call CUIChatPopup.DeclineButtonPointerUp");
+			}
+			h.Do("wait 5");
+		}
+		Assert.True(CJobOffer.instance.uiJobOfferScript.offerIcon.activeSelf);
+		h.Do("call CUIJobOffer.OnPointerUp");
+		string offerId = CJobOffer.instance.offerId;
+		Assert.True(CJobOffer.instance.uiJobOfferPopupScript.gameObject.activeSelf);
+		Assert.Equal(1, CJobOffer.instance.GetOfferCounter(offerId));
+		COfferMasterValue offer = DOfferMaster.offerMasterTable[new COfferMasterKey(offerId)];
+
+		h.Do("call CUIJobOfferPopup.AcceptButtonPointerUp");
+		if (offer.action == "VideoAds")
+		{
+			Assert.Equal("Error", CUIMenu.instance.GetTopMostPopup());
+		}
+		else
+		{
+			Assert.Contains(DCustomAction.customActionTable[new CCustomActionKey(offer.action)].webUrl, Application.openedUrls);
+			Assert.False(CCustomAction.instance.HasRemainingReward(offer.action));
+			h.Do("pause");
+			h.Do("resume");
+			h.Do("wait 1");
+			Assert.False(CJobOffer.instance.uiJobOfferPopupScript.gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void VideoOfferWithoutVideoShowsErrorAndDeclineCloses()
+	{
+		Host h = StartGameplay();
+		CJobOffer.instance.offerId = "Offer01";
+		h.Do("call CJobOffer.ShowOfferPopup");
+		h.Do("call CUIJobOfferPopup.AcceptButtonPointerUp");
+		Assert.Equal("Error", CUIMenu.instance.GetTopMostPopup());
+		h.Do("call CUIMenu.PopMenu");
+		h.Do("wait 1");
+		h.Do("wait 3");
+		h.Do("call CUIJobOfferPopup.DeclineButtonPointerUp");
+		h.Do("wait 1");
+		Assert.False(CJobOffer.instance.uiJobOfferPopupScript.gameObject.activeSelf);
+		Assert.Equal(string.Empty, CJobOffer.instance.offerId);
+	}
+
+	[Fact]
+	public void PendingRewardsFlyInOneAfterAnother()
+	{
+		Host h = StartGameplay();
+		double lovePoint = CGame.instance.lovePoint;
+		int gem = CGame.instance.gem;
+		CBonus.instance.AddPendingBonus("test", "a", "lp+", 100d);
+		CBonus.instance.AddPendingBonus("test", "b", "gem+", 4d);
+		CBonus.instance.AddPendingBonus("test", "c", "lp-", -lovePoint - 500d);
+		h.Do("wait 0.1");
+		Assert.Contains("+100", h.Do("show CUIResourceAnimation"));
+		Assert.Equal(gem, CGame.instance.gem);
+		h.Do("wait 5");
+		Assert.Equal(gem + 4, CGame.instance.gem);
+		Assert.Equal(0d, CGame.instance.lovePoint, 0);
+	}
+
+	[Fact]
+	public void BonusJsonStacksAndOverrides()
+	{
+		StartGameplay();
+		string json = "[{\"source\":\"chat\",\"id\":\"Booming Topic\",\"type\":\"bn-viewer-up\",\"value\":0.5,\"duration\":30}]";
+		Assert.False(CBonus.instance.BonusJSONIsGemOffer(json));
+		Assert.True(CBonus.instance.BonusJSONIsGemOffer("{\"type\":\"gem+\",\"value\":5}"));
+		Assert.Equal(30, CJSONUtil.GetIntValueFromKey(json, "duration"));
+		CBonus.instance.AddBonusFromJsON(json);
+		CBonus.instance.AddBonusFromJsON(json, new Dictionary<string, object> { { "value", 0.25 } });
+		Assert.Equal(0.75, CBonus.instance.GetTotalBonusByBonusType("viewer"), 6);
+		Assert.Equal(0.75, CBonus.instance.chatBonusList["Booming Topic"], 6);
+		CBonus.instance.RemoveTemporaryBonus("chat", "Booming Topic", 0.5, true);
+		Assert.Equal(0.25, CBonus.instance.GetTotalBonusByBonusType("viewer"), 6);
+	}
+}
