@@ -124,6 +124,10 @@ public class CGame : MonoBehaviour, IPermanentData
 		CAchievement.instance.UpdateAchievement("Ach02", value);
 		CSuperstar.instance.AddTapCount(1);
 		CViewerList.instance.UpdateHypeViewerMeterByTap(1);
+		if (CMission.instance.activeMission.missionId == "Mission4")
+		{
+			CMission.instance.UpdateMissionTarget(1);
+		}
 	}
 
 	void AddIncome()

@@ -56,6 +56,10 @@ public class CPlayer : MonoBehaviour, IPermanentData
 		int levelBefore = level;
 		level += value;
 		CUIMiniGameNotif.Instance.CheckMiniGameNotifLevelReq(levelBefore, level);
+		if (CMission.instance.activeMission.missionId == "Mission1")
+		{
+			CMission.instance.UpdateMissionTarget(value);
+		}
 		SaveData();
 	}
 

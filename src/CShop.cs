@@ -114,6 +114,15 @@ public class CShop : MonoBehaviour, IPermanentData
         return true;
     }
 
+    public void SendAnalyticData()
+    {
+        if (analyticDict.Count > 0)
+        {
+            CAnalytics.instance.SendCustomEvent("Shop Tab", analyticDict);
+            analyticDict.Clear();
+        }
+    }
+
     public void InitData()
     {
         promoItemId = string.Empty;

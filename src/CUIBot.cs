@@ -44,6 +44,7 @@ public class CUIBot : MonoBehaviour
 	void Start()
 	{
 		tabs[0].refreshMethod = CUIPlayer.instance.UpdateAllDisplay;
+		tabs[0].analyticMethod = CPlayer.instance.SendAnalyticData;
 		tabs[1].refreshMethod = CUIViewer.instance.UpdateAllDisplay;
 		tabs[1].analyticMethod = CViewerList.instance.SendAnalyticData;
 		tabs[1].checkTabNotifMethod = CViewerList.instance.CheckViewerCondition;
@@ -55,6 +56,7 @@ public class CUIBot : MonoBehaviour
 		tabs[3].refreshMethod = CUITravel.instance.UpdateAllDisplay;
 		tabs[3].analyticMethod = CMerchandise.instance.SendAnalyticData;
 		tabs[4].refreshMethod = CUIShop.instance.UpdateAllDisplay;
+		tabs[4].analyticMethod = CShop.instance.SendAnalyticData;
 
 		for (int i = 0; i < tabs.Length; ++i)
 		{

@@ -23,14 +23,11 @@ public class CUIChatPopup : MonoBehaviour
 
 	private double gemMultiplier;
 
-	void Awake()
+	public void ShowChatPopup()
 	{
 		if(!DConstant.GetDoubleValueOf("CHAT_GEM_MULTIPLIER", out gemMultiplier))
 			gemMultiplier = 2d;
-	}
 
-	public void ShowChatPopup()
-	{
 		popupTitle.text = CLocalization.instance.GetStringWithID(325020001).ToUpper();
 		acceptButtonText.text = CLocalization.instance.GetStringWithID(325020002).ToUpper();
 		gemButtonText.text = CLocalization.instance.GetStringWithID(325020003).Replace("[Mult]", gemMultiplier.ToString()).ToUpper();

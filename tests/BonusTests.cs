@@ -5,18 +5,9 @@ using Xunit;
 
 public class BonusTests
 {
-	// A player past the tutorial: the first run takes the finished tutorial as a cloud load would, then the game restarts.
 	static Host StartGameplay(int seed = 1)
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "bonus-" + System.Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
-		File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"ACTIVE_LANGUAGE\":\"en\",\"COMIC_SHOWN\":1}");
-		Host h = WaitGameplay(Host.Start(dir));
-		CTutorial.instance.LoadCloudData(new Dictionary<string, string> { { "tutorialDict_100", "100|1011|1011|True|True" } });
-		CTutorial.instance.SaveData();
-		h.Do("quit");
-		Random.InitState(seed);
-		return WaitGameplay(Host.Start(dir));
+		return WaitGameplay(TestGame.StartPastTutorial(null, seed));
 	}
 
 	static Host WaitGameplay(Host h)

@@ -7,16 +7,7 @@ public class CoreTests
 	/* In Gameplay with the tutorial done, a few frames after its Start (no income tick yet) */
 	static Host Boot(string dir = null)
 	{
-		dir = dir ?? TestGame.NewDataFolder();
-		Host h = TestGame.StartInGameplay(dir);
-		if (CTutorial.instance.IsInTutorial())
-		{
-			Dictionary<string, string> done = new Dictionary<string, string>();
-			foreach (int group in DTutorialMaster.GetTutorialGroup()) done.Add("tutorialDict_" + group, group + "|0|0|True|True");
-			CTutorial.instance.LoadCloudData(done);
-			CTutorial.instance.SaveData();
-			h = TestGame.StartInGameplay(dir);
-		}
+		Host h = TestGame.StartPastTutorial(dir);
 		h.Wait(0.2f);
 		return h;
 	}

@@ -11,7 +11,7 @@ public class MiniGameTests
 
 	static Host OpenMiniGame(string dir)
 	{
-		Host h = TestGame.StartInGameplay(dir);
+		Host h = TestGame.StartPastTutorial(dir);
 		CPlayer.instance.level = 5;
 		h.Do("call CUIMiniGameNotif.OnMiniGameNotifPointerUp");
 		h.Wait(0.5f);
@@ -36,10 +36,9 @@ public class MiniGameTests
 	[Fact]
 	public void NoticeShowsAfterIntervalPopupDeclinesOrPlays()
 	{
-		Host h = TestGame.StartInGameplay();
+		Host h = TestGame.StartPastTutorial();
 		PlayerPrefs.SetInt("HAS_PLAY_MINIGAME", 1);
 		CPlayer.instance.level = 5;
-		CTutorial.instance.tutorialMaskObjectScript.SetValueDictionary(4118, false);
 		GameObject icon = Field<UnityEngine.UI.Image>(CUIMiniGameNotif.Instance, "_miniGameNotifIcon").gameObject;
 		h.Wait(20f);
 		Assert.False(icon.activeSelf);

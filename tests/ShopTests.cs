@@ -16,15 +16,6 @@ public class ShopTests
 		return host;
 	}
 
-	// A player who has finished every tutorial (so its masks, e.g. the free-spin icon's, are lifted).
-	static Host StartPastTutorial(string dir)
-	{
-		TestGame.StartInGameplay(dir);
-		CTutorial.instance.LoadCloudData(DTutorialMaster.GetTutorialGroup().ToDictionary(g => "tutorialDict_" + g, g => g + "|0|0|True|True"));
-		CTutorial.instance.SaveData();
-		return TestGame.StartInGameplay(dir);
-	}
-
 	static int ElementOf(string key)
 	{
 		return Array.FindIndex(CUIShop.instance.shopElements, e => e.shopKey == key && e.gameObject.activeSelf) + 1;
@@ -132,7 +123,7 @@ public class ShopTests
 	public void WheelSpinsToTheSegmentUnderTheArrowGivesItAndCostsRise()
 	{
 		string dir = TestGame.NewDataFolder();
-		Host host = StartPastTutorial(dir);
+		Host host = TestGame.StartPastTutorial(dir);
 		Assert.True(CWheelSpin.instance.uiFreeSpinScript.freeSpinIcon.activeSelf);
 		host.Do("call CUIFreeSpin.FreeSpinClicked");
 		host.Wait(1f);
@@ -178,7 +169,7 @@ public class ShopTests
 		string dir = TestGame.NewDataFolder();
 		DateTime due = DateTime.UtcNow.AddSeconds(8);
 		WriteWheelSpin(dir, due.AddSeconds(-14400), 0);
-		Host host = StartPastTutorial(dir);
+		Host host = TestGame.StartPastTutorial(dir);
 		Assert.False(CWheelSpin.instance.uiFreeSpinScript.freeSpinIcon.activeSelf);
 		System.Threading.Thread.Sleep(due - DateTime.UtcNow + TimeSpan.FromSeconds(0.5));
 		host.Wait(9f);

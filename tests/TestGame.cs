@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -40,5 +41,16 @@ public static class TestGame
 		for (int i = 0; i < 20 && Scene != "Gameplay"; i++) host.Wait(0.5f);
 		Assert.Equal("Gameplay", Scene);
 		return host;
+	}
+
+	// A player past every tutorial group (taken as a cloud load would), restarted into Gameplay with a seeded Random.
+	public static Host StartPastTutorial(string dataFolder = null, int seed = 1)
+	{
+		string dir = dataFolder ?? NewDataFolder();
+		StartInGameplay(dir);
+		CTutorial.instance.LoadCloudData(DTutorialMaster.GetTutorialGroup().ToDictionary(g => "tutorialDict_" + g, g => g + "|0|0|True|True"));
+		CTutorial.instance.SaveData();
+		UnityEngine.Random.InitState(seed);
+		return StartInGameplay(dir);
 	}
 }

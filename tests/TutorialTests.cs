@@ -141,13 +141,15 @@ public class TutorialTests
 		h.Wait(3f);
 		Assert.Equal(gem, CGame.instance.gem);
 		TapThrough(h);
-		Assert.False(T.IsInTutorial());
+		Assert.True(T.IsTutorialGroupFinished(100));
+		Assert.False(T.IsShowing());
 		Assert.False(T.tutorialBlockingObject.activeSelf);
 		h.Do("quit");
 
 		h = TestGame.StartInGameplay(dir);
 		h.Wait(1f);
-		Assert.False(T.IsInTutorial());
+		Assert.True(T.IsTutorialGroupFinished(100));
+		Assert.False(T.IsShowing());
 		Assert.False(T.tutorialDialogScript.dialogGameobject.activeSelf);
 		Assert.False(T.GetMaskValueDictionary(4118));
 		Assert.Equal(gem, CGame.instance.gem);

@@ -5,15 +5,9 @@ using Xunit;
 
 public class UITests
 {
-	// A player past the tutorial (taken as a cloud load would), restarted into Gameplay.
 	static Host Boot()
 	{
-		string dir = TestGame.NewDataFolder();
-		File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"ACTIVE_LANGUAGE\":\"en\",\"COMIC_SHOWN\":1}");
-		TestGame.StartInGameplay(dir);
-		CTutorial.instance.LoadCloudData(new Dictionary<string, string> { { "tutorialDict_100", "100|1011|1011|True|True" } });
-		CTutorial.instance.SaveData();
-		Host h = TestGame.StartInGameplay(dir);
+		Host h = TestGame.StartPastTutorial();
 		h.Wait(1f);
 		return h;
 	}

@@ -6,16 +6,9 @@ using Xunit;
 
 public class ViewersTests
 {
-	// A player past the tutorial (taken as a cloud load would), then the game restarts.
 	static Host StartGameplay()
 	{
-		string dir = TestGame.NewDataFolder();
-		File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"ACTIVE_LANGUAGE\":\"en\",\"COMIC_SHOWN\":1}");
-		Host h = WaitGameplay(TestGame.Start(dir));
-		CTutorial.instance.LoadCloudData(new Dictionary<string, string> { { "tutorialDict_100", "100|1011|1011|True|True" } });
-		CTutorial.instance.SaveData();
-		h.Do("quit");
-		return WaitGameplay(TestGame.Start(dir));
+		return WaitGameplay(TestGame.StartPastTutorial());
 	}
 
 	static Host WaitGameplay(Host h)
