@@ -45,6 +45,8 @@ public class Host
 				return string.Empty;
 			case "call":
 				return Call(arg, words.Skip(2).ToArray());
+			case "tap":
+				return Tap(arg);
 			case "touch":
 				EventSystem.pointerOverUI = false;
 				Input.SetTouch(new Vector2(float.Parse(arg, CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture)));
@@ -119,6 +121,34 @@ public class Host
 		object result = m.Invoke(c, values);
 		if (result is IEnumerator e && c is MonoBehaviour mb) mb.StartCoroutine(e);
 		return result == null || result is IEnumerator ? string.Empty : result + "\n";
+	}
+
+	// A finger on the UI element held at that field path of the scene's object (e.g. CUIBot.tabs[1].tabRectTransform):
+	// its event trigger's pointer entries run, then a button's click.
+	string Tap(string target)
+	{
+		string[] path = target.Split('.');
+		object v = Find(path[0]);
+		foreach (string part in path.Skip(1))
+		{
+			string name = part.Split('[')[0];
+			FieldInfo f = v == null ? null : v.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			v = f == null ? null : f.GetValue(v);
+			if (part.Contains("[") && v is IList list) v = list[int.Parse(part.Split('[', ']')[1])];
+		}
+		GameObject g = v as GameObject ?? (v as Component)?.gameObject;
+		if (g == null || !g.activeInHierarchy) return "nothing to tap at " + target + "\n";
+		EventTrigger trigger = g.GetComponent<EventTrigger>();
+		if (trigger != null)
+		{
+			trigger.Fire(EventTriggerType.PointerDown);
+			trigger.Fire(EventTriggerType.PointerUp);
+			trigger.Fire(EventTriggerType.PointerClick);
+		}
+		Button button = g.GetComponent<Button>();
+		if (button != null) button.Press();
+		Engine.Step(Frame);
+		return string.Empty;
 	}
 
 	static object Parse(string s, Type t)

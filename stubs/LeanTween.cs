@@ -6,7 +6,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-public enum LeanTweenType { notUsed, linear, easeOutQuint, easeOutElastic }
+public enum LeanTweenType { linear, easeOutQuint, easeOutElastic }
 
 public class LTDescr
 {
@@ -18,7 +18,6 @@ public class LTDescr
 	internal Action onComplete;
 	internal Action<float, object> onUpdateObject;
 	internal bool done;
-	public int id;
 
 	public LTDescr setEase(LeanTweenType e) { ease = e; return this; }
 	public LTDescr setSpeed(float s) { speed = s; return this; }
@@ -29,7 +28,6 @@ public class LTDescr
 public static class LeanTween
 {
 	static readonly List<LTDescr> tweens = new List<LTDescr>();
-	static int nextId = 1;
 	static bool hooked;
 
 	public static void init(int maxTweens = 400) { Hook(); }
@@ -44,7 +42,7 @@ public static class LeanTween
 	static LTDescr Add(GameObject target, float time, Action<float> apply, Func<float> pathLength = null)
 	{
 		Hook();
-		LTDescr d = new LTDescr { target = target, time = time, apply = apply, pathLength = pathLength, id = nextId++ };
+		LTDescr d = new LTDescr { target = target, time = time, apply = apply, pathLength = pathLength };
 		tweens.Add(d);
 		return d;
 	}

@@ -155,23 +155,6 @@ public class BonusTests
 	}
 
 	[Fact]
-	public void PendingRewardsFlyInOneAfterAnother()
-	{
-		Host h = StartGameplay();
-		double lovePoint = CGame.instance.lovePoint;
-		int gem = CGame.instance.gem;
-		CBonus.instance.AddPendingBonus("test", "a", "lp+", 100d);
-		CBonus.instance.AddPendingBonus("test", "b", "gem+", 4d);
-		CBonus.instance.AddPendingBonus("test", "c", "lp-", -lovePoint - 500d);
-		h.Do("wait 0.1");
-		Assert.Contains("+100", h.Do("show CUIResourceAnimation"));
-		Assert.Equal(gem, CGame.instance.gem);
-		h.Do("wait 5");
-		Assert.Equal(gem + 4, CGame.instance.gem);
-		Assert.Equal(0d, CGame.instance.lovePoint, 0);
-	}
-
-	[Fact]
 	public void BonusJsonStacksAndOverrides()
 	{
 		StartGameplay();

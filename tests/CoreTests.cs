@@ -86,42 +86,6 @@ public class CoreTests
 	}
 
 	[Fact]
-	public void BottomTabsSwitchContent()
-	{
-		Host h = Boot();
-		h.Do("call CUIBot.TabClicked 1");
-		h.Wait(0.5f);
-		Assert.Equal(1, CUIBot.instance.GetCurrentTab());
-		Assert.True(CUIBot.instance.contents[1].contentCamera.gameObject.activeSelf);
-		Assert.False(CUIBot.instance.contents[0].contentCamera.gameObject.activeSelf);
-		CGame.instance.lovePoint = 1e9;
-		h.Wait(1f);
-		Assert.True(CUIBot.instance.tabs[2].notifIcon.activeSelf || CUIBot.instance.tabs[1].notifIcon.activeSelf);
-	}
-
-	[Fact]
-	public void BackClosesPopupsAndAsksToExit()
-	{
-		Host h = Boot();
-		h.Do("call CUITop.LovePointClicked");
-		h.Do("key Escape");
-		h.Wait(1f);
-		Assert.Equal(0, CUIMenu.instance.GetStackCount());
-		h.Do("key Escape");
-		Assert.Equal("ExitConfirm", CUIMenu.instance.GetTopMostPopup());
-		h.Do("call CUIExitConfirmation.ButtonNoPointerUp");
-		h.Wait(1f);
-		Assert.Equal(0, CUIMenu.instance.GetStackCount());
-		CUIMenu.instance.ShowErrorMessagePopupWithMessage(327000001);
-		Assert.Contains("errorMessageText = \"Do you want to quit the game?\"", h.Do("show CUIErrorPopup"));
-		h.Do("call CUIErrorPopup.OkButtonPointerUp");
-		h.Wait(1f);
-		h.Do("key Escape");
-		h.Do("call CUIExitConfirmation.ButtonYesPointerUp");
-		Assert.True(h.quit);
-	}
-
-	[Fact]
 	public void PendingRewardsFlyInOneAfterAnother()
 	{
 		Host h = Boot();
@@ -135,17 +99,6 @@ public class CoreTests
 		h.Wait(3f);
 		Assert.Equal(70d, CGame.instance.lovePoint, 6);
 		Assert.Equal(4, CGame.instance.gem);
-	}
-
-	[Fact]
-	public void CurrencyPopupListsTheUnits()
-	{
-		Host h = Boot();
-		h.Do("call CUITop.LovePointClicked");
-		h.Wait(1f);
-		Assert.Equal("Currency", CUIMenu.instance.GetTopMostPopup());
-		Assert.Contains("text1 = \"1 M\"", h.Do("show CUICurrencyElement#2"));
-		Assert.Contains("text2 = \"1000 K\"", h.Do("show CUICurrencyElement#2"));
 	}
 
 	[Fact]

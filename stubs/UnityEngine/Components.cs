@@ -7,28 +7,16 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public class Sprite : Object
+	public class Sprite : Object { }
+	public class Texture2D : Object
 	{
-		public Texture2D texture = new Texture2D(1, 1);
-		public Rect rect = new Rect(0, 0, 100, 100);
-		public Bounds bounds = new Bounds(Vector3.zero, Vector3.one);
-		public float pixelsPerUnit = 100f;
-	}
-	public class Texture : Object { public int width, height; }
-	public class Texture2D : Texture
-	{
-		Color pixel = Color.white;
-		public Texture2D() : this(1, 1) { }
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 		public void ReadPixels(Rect source, int x, int y) { }
 		public void Apply() { }
-		public Color GetPixel(int x, int y) { return pixel; }
-		public void SetPixel(int x, int y, Color c) { pixel = c; }
+		public Color GetPixel(int x, int y) { return Color.white; }
 	}
 	public class AudioClip : Object { public float length = 1f; public int frequency = 44100; }
 	public class Font : Object { }
-	public class Material : Object { public Color color = Color.white; }
-	public class RuntimeAnimatorController : Object { }
+	public class Material : Object { }
 
 	/// <summary>Timed animation states shared by Animator and Animation, with the events their clips fire.</summary>
 	public class StateClock
@@ -81,16 +69,13 @@ namespace UnityEngine
 	{
 		internal string name;
 		public float normalizedTime;
-		public float length;
 		public bool IsName(string n) { return name == n || (name != null && name.EndsWith("." + n)); }
 	}
 
 	public class Animator : Behaviour
 	{
 		internal StateClock clock = new StateClock();
-		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 		public float speed = 1f;
-		public RuntimeAnimatorController runtimeAnimatorController = new RuntimeAnimatorController();
 
 		public Animator() { Engine.onFrame += Tick; }
 		void Tick()
@@ -112,39 +97,23 @@ namespace UnityEngine
 		internal string defaultState;
 		readonly Dictionary<string, string> triggers = new Dictionary<string, string>();
 		internal void Enabled() { if (defaultState != null) clock.Start(defaultState); }
-		/// <summary>The state last played.</summary>
-		public string currentState { get { return clock.state; } }
 
 		public void Play(string state, int layer = -1, float normalizedTime = 0f) { clock.Start(state); }
-		public void Play(int hash) { }
 		public void CrossFade(string state, float duration, int layer = -1) { clock.Start(state); }
-		public void SetTrigger(string name) { string st; if (triggers.TryGetValue(name, out st)) clock.Start(st); else parameters[name] = true; }
-		public void ResetTrigger(string name) { parameters.Remove(name); }
-		public void SetBool(string name, bool v) { parameters[name] = v; }
-		public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && (bool)v; }
-		public void SetFloat(string name, float v) { parameters[name] = v; }
-		public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) ? (float)v : 0f; }
-		public void SetInteger(string name, int v) { parameters[name] = v; }
-		public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) ? (int)v : 0; }
-		public void Rebind() { }
+		public void SetTrigger(string name) { string st; if (triggers.TryGetValue(name, out st)) clock.Start(st); }
+		public void SetBool(string name, bool v) { }
+		public void SetFloat(string name, float v) { }
+		public void SetInteger(string name, int v) { }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
 		{
 			float len = clock.Length(clock.state);
-			return new AnimatorStateInfo { name = clock.state, length = len, normalizedTime = len > 0 ? clock.elapsed / len : 1f };
+			return new AnimatorStateInfo { name = clock.state, normalizedTime = len > 0 ? clock.elapsed / len : 1f };
 		}
 	}
-
-	public enum WrapMode { Default, Once, Loop, PingPong, ClampForever }
-	public enum PlayMode { StopSameLayer, StopAll }
-
-	public class AnimationClip : Object { public float length = 0.5f; public WrapMode wrapMode; }
 
 	public class Animation : Behaviour
 	{
 		internal StateClock clock = new StateClock();
-		public AnimationClip clip;
-		public bool playAutomatically = true;
-		public WrapMode wrapMode;
 
 		public Animation() { Engine.onFrame += Tick; }
 		void Tick()
@@ -154,58 +123,25 @@ namespace UnityEngine
 		}
 		public void SetLength(string state, float seconds) { clock.SetLength(state, seconds); }
 		public void AddEvent(string state, Action action) { clock.AddEvent(state, -1f, action); }
-		public string currentState { get { return clock.state; } }
-		public bool Play() { clock.Start(clip != null ? clip.name : string.Empty); return true; }
-		public bool Play(string state, PlayMode mode = PlayMode.StopSameLayer) { clock.Start(state); return true; }
-		public void CrossFade(string state, float fade = 0.3f) { clock.Start(state); }
-		public void Stop() { clock.playing = false; }
-		public void Stop(string state) { if (clock.state == state) clock.playing = false; }
-		public bool isPlaying { get { return clock.playing; } }
-		public bool IsPlaying(string state) { return clock.playing && clock.state == state; }
-		public void Rewind() { clock.elapsed = 0; }
+		public bool Play() { clock.Start(string.Empty); return true; }
+		public bool Play(string state) { clock.Start(state); return true; }
 	}
 
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
 		public float volume = 1f;
-		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
-		public bool playOnAwake;
-		public float time;
-		bool playing, paused;
-		public bool isPlaying
-		{
-			get
-			{
-				if (playing && !paused && !loop && clip != null && time >= clip.length) playing = false;
-				return playing && !paused;
-			}
-		}
-		public AudioSource() { Engine.onFrame += Tick; }
-		void Tick()
-		{
-			if (destroyed) { Engine.onFrame -= Tick; return; }
-			if (playing && !paused) time += Time.deltaTime;
-		}
-		public void Play() { playing = true; paused = false; time = 0; }
-		public void Play(ulong delaySamples) { Play(); }
-		public void PlayOneShot(AudioClip c, float v = 1f) { }
-		public void Stop() { playing = false; paused = false; time = 0; }
-		public void Pause() { paused = true; }
-		public void UnPause() { paused = false; }
+		public void Play() { }
+		public void Play(ulong delaySamples) { }
+		public void Stop() { }
+		public void Pause() { }
+		public void UnPause() { }
 	}
-
-	public class AudioListener : Behaviour { public static float volume = 1f; public static bool pause; }
 
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 6.4f;
-		public Color backgroundColor;
-		public int cullingMask = -1;
-		public float depth;
 		public static Camera main
 		{
 			get
@@ -227,64 +163,30 @@ namespace UnityEngine
 		}
 	}
 
-	public class Renderer : Component
+	public class SpriteRenderer : Component
 	{
 		public bool enabled = true;
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
-		public Material material = new Material();
-		public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }
-	}
-
-	public class SpriteRenderer : Renderer
-	{
 		public Sprite sprite;
-		public Color color = Color.white;
-		public bool flipX, flipY;
 	}
 
 	public class ParticleSystem : Component
 	{
 		public struct EmissionModule
 		{
-			internal ParticleSystem system;
-			public bool enabled { get { return system.emitting; } set { system.emitting = value; } }
-			public float rateOverTimeMultiplier { get; set; }
+			public bool enabled { set { } }
 		}
-		public struct MainModule
-		{
-			internal ParticleSystem system;
-			public bool loop { get; set; }
-			public float duration { get; set; }
-			public float simulationSpeed { get; set; }
-		}
-		internal bool emitting = true;
-		bool playing;
-		public EmissionModule emission { get { return new EmissionModule { system = this }; } }
-		public MainModule main { get { return new MainModule { system = this }; } }
-		public bool isPlaying { get { return playing; } }
-		public bool isEmitting { get { return playing && emitting; } }
-		public void Play(bool withChildren = true) { playing = true; }
-		public void Stop(bool withChildren = true) { playing = false; }
-		public void Pause(bool withChildren = true) { playing = false; }
-		public void Clear(bool withChildren = true) { }
-		public void Emit(int count) { }
-		public void Simulate(float t, bool withChildren = true, bool restart = true) { }
+		public EmissionModule emission { get { return new EmissionModule(); } }
+		public void Play(bool withChildren = true) { }
+		public void Stop(bool withChildren = true) { }
 	}
 
 	public enum ForceMode2D { Force, Impulse }
-	public enum RigidbodyType2D { Dynamic, Kinematic, Static }
 
 	public class Rigidbody2D : Component
 	{
 		public float angularVelocity;
 		public float angularDrag = 0.05f;
 		public float inertia = 1f;
-		public float mass = 1f;
-		public Vector2 velocity;
-		public float gravityScale = 1f;
-		public bool isKinematic;
-		public RigidbodyType2D bodyType;
 
 		public Rigidbody2D() { Engine.onFrame += Tick; }
 		void Tick()
@@ -303,29 +205,20 @@ namespace UnityEngine
 			float dv = torque / Mathf.Max(inertia, 1e-4f) * Mathf.Rad2Deg;
 			angularVelocity += mode == ForceMode2D.Impulse ? dv : dv * Time.fixedDeltaTime;
 		}
-		public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force) { velocity += f / Mathf.Max(mass, 1e-4f); }
 	}
 
 	public class Collider2D : Behaviour
 	{
-		public Vector2 offset;
-		public bool isTrigger;
 		/// <summary>Size in world units around the transform's position (set by the builder).</summary>
 		public Vector2 size = Vector2.one;
-		public Bounds bounds { get { return new Bounds(transform.position + (Vector3)offset, Vector3.Scale(size, transform.lossyScale)); } }
+		public Bounds bounds { get { return new Bounds(transform.position, Vector3.Scale(size, transform.lossyScale)); } }
 		public bool OverlapPoint(Vector2 p) { return isActiveAndEnabled && bounds.Contains(p); }
 	}
 	public class BoxCollider2D : Collider2D { }
-	public class CircleCollider2D : Collider2D { public float radius = 0.5f; }
-	public class PolygonCollider2D : Collider2D { public Vector2[] points = new Vector2[0]; }
+	public class CircleCollider2D : Collider2D { }
+	public class PolygonCollider2D : Collider2D { }
 
-	public class Collision2D
-	{
-		public Collider2D collider { get; internal set; }
-		public Collider2D otherCollider { get; internal set; }
-		public GameObject gameObject { get { return collider.gameObject; } }
-		public Rigidbody2D rigidbody { get; internal set; }
-	}
+	public class Collision2D { }
 
 	public static class Physics2D
 	{
@@ -354,10 +247,8 @@ namespace UnityEngine
 					float baseAngle = Mathf.Atan2(c.transform.localPosition.y, c.transform.localPosition.x) * Mathf.Rad2Deg;
 					if (Crossed(baseAngle + before, baseAngle + after, target))
 					{
-						Collision2D hit = new Collision2D { collider = c, otherCollider = other, rigidbody = body };
-						foreach (MonoBehaviour mb in other.GetComponents<MonoBehaviour>()) Engine.Send(mb, "OnCollisionEnter2D", hit);
-						Collision2D back = new Collision2D { collider = other, otherCollider = c, rigidbody = body };
-						foreach (MonoBehaviour mb in c.GetComponents<MonoBehaviour>()) Engine.Send(mb, "OnCollisionEnter2D", back);
+						foreach (MonoBehaviour mb in other.GetComponents<MonoBehaviour>()) Engine.Send(mb, "OnCollisionEnter2D", new Collision2D());
+						foreach (MonoBehaviour mb in c.GetComponents<MonoBehaviour>()) Engine.Send(mb, "OnCollisionEnter2D", new Collision2D());
 					}
 				}
 			}
@@ -370,7 +261,4 @@ namespace UnityEngine
 			return delta > 0 ? rel > 0 && rel <= delta : rel < 0 && rel >= delta;
 		}
 	}
-
-	public class Canvas : Behaviour { public int sortingOrder; public bool overrideSorting; }
-	public class CanvasGroup : Behaviour { public float alpha = 1f; public bool interactable = true; public bool blocksRaycasts = true; }
 }

@@ -26,7 +26,6 @@ namespace UnityEngine
 		public static event Action onFrame;
 		/// <summary>Set by the host: what Application.Quit does.</summary>
 		public static Action onQuit;
-		public static bool quitRequested;
 
 		public static void RegisterScene(string name, Action builder) { builders[name] = builder; }
 
@@ -35,7 +34,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject g in objects.ToList()) Kill(g, false);
 			objects.Clear(); pendingAwake.Clear(); destroyQueue.Clear();
-			pendingLoad = null; quitRequested = false;
+			pendingLoad = null;
 			activeScene = new Scene(""); buildingScene = null;
 			Time.Reset(); Input.Clear(); PlayerPrefs.Reload();
 		}
@@ -89,7 +88,7 @@ namespace UnityEngine
 			if (mb.awoken || mb.destroyed) return;
 			mb.awoken = true;
 			Send(mb, "Awake");
-			if (mb.enabledValue && !mb.destroyed && mb.owner.activeInHierarchy) { mb.enabledOnce = true; Send(mb, "OnEnable"); }
+			if (mb.enabledValue && !mb.destroyed && mb.owner.activeInHierarchy) Send(mb, "OnEnable");
 		}
 
 		static IEnumerable<GameObject> Tree(GameObject g)
@@ -274,8 +273,6 @@ namespace UnityEngine
 				if (r.waitUntil > Time.time) continue;
 				if (r.waitFor != null && !r.waitFor.routine.done && !r.waitFor.routine.stopped) continue;
 				if (r.waitOp != null && !r.waitOp.isDone) continue;
-				if (r.Top is CustomYieldInstruction cy && cy.keepWaiting) continue;
-				if (r.Top is CustomYieldInstruction) r.stack.Pop();
 				Advance(mb, r);
 			}
 		}
@@ -296,7 +293,6 @@ namespace UnityEngine
 				if (y is WaitForEndOfFrame) { r.endOfFrame = inFrame; return; }
 				if (y is Coroutine c) { r.waitFor = c; return; }
 				if (y is AsyncOperation op) { r.waitOp = op; return; }
-				if (y is CustomYieldInstruction cy) { if (cy.keepWaiting) { r.stack.Push(cy); return; } continue; }
 				if (y is IEnumerator nested) { r.stack.Push(nested); continue; }
 				return;
 			}
@@ -403,7 +399,7 @@ namespace UnityEngine
 				{
 					if (f.IsInitOnly && !engine) continue;
 					if (f.FieldType == typeof(List<Transform>) && f.Name == "children") continue;
-					if (f.Name == "parentValue" || f.Name == "routines" || f.Name == "invocations" || f.Name == "awoken" || f.Name == "started" || f.Name == "enabledOnce") continue;
+					if (f.Name == "parentValue" || f.Name == "routines" || f.Name == "invocations" || f.Name == "awoken" || f.Name == "started") continue;
 					if (!engine && !SceneBuilder.Serialized(f)) continue;
 					f.SetValue(to, Remap(f.GetValue(from), map));
 				}
@@ -567,10 +563,7 @@ namespace UnityEngine.SceneManagement
 	{
 		public string name { get; private set; }
 		internal Scene(string name) { this.name = name; }
-		public bool IsValid() { return true; }
 	}
-
-	public enum LoadSceneMode { Single, Additive }
 
 	public static class SceneManager
 	{
@@ -579,7 +572,6 @@ namespace UnityEngine.SceneManagement
 			AsyncOperation op = LoadSceneAsync(name);
 			op.immediate = true;
 		}
-		public static void LoadScene(int index) { LoadScene(index.ToString()); }
 		public static AsyncOperation LoadSceneAsync(string name)
 		{
 			AsyncOperation op = new AsyncOperation(name);
@@ -592,7 +584,7 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine
 {
-	public class AsyncOperation : YieldInstruction
+	public class AsyncOperation
 	{
 		internal readonly string sceneName;
 		internal bool immediate;

@@ -17,11 +17,8 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float time { get; private set; }
-		public static float unscaledTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float timeSinceLevelLoad { get { return time; } }
 		public static float fixedDeltaTime = 0.02f;
-		public static int frameCount { get; private set; }
 		public static float timeScale = 1f;
 
 		internal static void Advance(float dt)
@@ -29,25 +26,21 @@ namespace UnityEngine
 			unscaledDeltaTime = dt;
 			deltaTime = dt * timeScale;
 			time += deltaTime;
-			unscaledTime += dt;
 			realtimeSinceStartup += dt;
-			frameCount++;
 		}
-		internal static void Reset() { deltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = 0; frameCount = 0; timeScale = 1f; }
+		internal static void Reset() { deltaTime = unscaledDeltaTime = time = realtimeSinceStartup = 0; timeScale = 1f; }
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began }
 
 	public struct Touch
 	{
 		public int fingerId;
 		public Vector2 position;
-		public Vector2 deltaPosition;
 		public TouchPhase phase;
-		public int tapCount;
 	}
 
-	public enum KeyCode { None, Escape, Space, Return, Backspace, Menu }
+	public enum KeyCode { Escape }
 
 	public static class Input
 	{
@@ -55,20 +48,13 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
 		public static Touch[] touches { get { return current.ToArray(); } }
 		public static int touchCount { get { return current.Length; } }
-		public static Touch GetTouch(int i) { return current[i]; }
 		public static Vector3 mousePosition { get; set; }
-		public static bool multiTouchEnabled = true;
 		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
-		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return false; }
-		public static bool GetMouseButtonDown(int b) { return current.Any(t => t.phase == TouchPhase.Began); }
-		public static bool GetMouseButton(int b) { return current.Length > 0; }
-		public static bool GetMouseButtonUp(int b) { return current.Any(t => t.phase == TouchPhase.Ended); }
 
 		/// <summary>Host: a touch for the next frame.</summary>
 		public static void SetTouch(Vector2 position, TouchPhase phase = TouchPhase.Began)
 		{
-			current = current.Concat(new[] { new Touch { fingerId = current.Length, position = position, phase = phase, tapCount = 1 } }).ToArray();
+			current = current.Concat(new[] { new Touch { fingerId = current.Length, position = position, phase = phase } }).ToArray();
 			mousePosition = position;
 		}
 		/// <summary>Host: a key press for the next frame.</summary>
@@ -76,9 +62,7 @@ namespace UnityEngine
 		internal static void Clear() { current = new Touch[0]; keys.Clear(); }
 	}
 
-	public enum RuntimePlatform { Android, IPhonePlayer, WindowsEditor, LinuxPlayer }
-	public enum SystemLanguage { English, Indonesian, Unknown }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum SystemLanguage { English, Indonesian }
 
 	public static class Application
 	{
@@ -101,15 +85,6 @@ namespace UnityEngine
 				return p;
 			}
 		}
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
-		public static string version { get { return "1.0"; } }
-		public static string identifier { get { return "com.mineria.superstar"; } }
-		public static int targetFrameRate = 30;
-		public static bool runInBackground;
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		/// <summary>Every address OpenURL was asked to open, in order.</summary>
 		public static readonly List<string> openedUrls = new List<string>();
 		public static void OpenURL(string url) { openedUrls.Add(url); Debug.Log("OpenURL " + url); }
@@ -117,7 +92,6 @@ namespace UnityEngine
 		{
 			Engine.Broadcast("OnApplicationQuit");
 			PlayerPrefs.Save();
-			Engine.quitRequested = true;
 			Engine.onQuit?.Invoke();
 		}
 	}
@@ -129,7 +103,6 @@ namespace UnityEngine
 		public static int width = 720;
 		public static int height = 1280;
 		public static int sleepTimeout = SleepTimeout.SystemSetting;
-		public static float dpi { get { return 320f; } }
 	}
 
 	public static class PlayerPrefs
@@ -160,7 +133,6 @@ namespace UnityEngine
 		internal static void Reload() { values = null; }
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
 		public static void DeleteAll() { Values.Clear(); }
 		public static void SetInt(string key, int v) { Values[key] = v; }
 		public static void SetFloat(string key, float v) { Values[key] = v; }
@@ -174,13 +146,11 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		public string text { get; internal set; }
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
 	}
 
 	public static class Resources
 	{
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static Object Load(string path, Type type)
 		{
 			string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".txt");
@@ -196,19 +166,11 @@ namespace UnityEngine
 		}
 	}
 
-	public enum LogType { Error, Assert, Warning, Log, Exception }
-
 	public static class Debug
 	{
 		public static bool quiet = Environment.GetEnvironmentVariable("GAME_QUIET") == "1";
 		public static void Log(object message) { if (!quiet) Console.Error.WriteLine(message); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-		public static void LogWarning(object message) { Log("Warning: " + message); }
-		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 		public static void LogException(Exception e) { Console.Error.WriteLine("Exception: " + e); }
-		public static void Assert(bool condition, object message = null) { if (!condition) LogError("Assertion failed " + message); }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c = default(Color), float d = 0f) { }
 	}
 
 	public static class JsonUtility
@@ -230,20 +192,14 @@ namespace UnityEngine
 		static readonly JsonSerializerSettings settings = new JsonSerializerSettings { ContractResolver = new Fields(), Culture = CultureInfo.InvariantCulture };
 		public static string ToJson(object o, bool pretty = false) { return JsonConvert.SerializeObject(o, pretty ? Formatting.Indented : Formatting.None, settings); }
 		public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json, settings); }
-		public static object FromJson(string json, Type t) { return JsonConvert.DeserializeObject(json, t, settings); }
-		public static void FromJsonOverwrite(string json, object o) { JsonConvert.PopulateObject(json, o, settings); }
 	}
 
 	/// <summary>Android bridge: there is no device here, so Java calls answer empty values.</summary>
 	public class AndroidJavaObject : IDisposable
 	{
 		public AndroidJavaObject(string className, params object[] args) { }
-		public T Call<T>(string method, params object[] args) { return Empty<T>(); }
-		public void Call(string method, params object[] args) { }
-		public T Get<T>(string field) { return Empty<T>(); }
 		public T GetStatic<T>(string field) { return Empty<T>(); }
 		public T CallStatic<T>(string method, params object[] args) { return Empty<T>(); }
-		public void CallStatic(string method, params object[] args) { }
 		public void Dispose() { }
 		static T Empty<T>()
 		{

@@ -1,9 +1,7 @@
 // Stand-in for Unity's UI (UnityEngine.UI), events (UnityEngine.Events) and event system (UnityEngine.EventSystems):
 // components hold their values; a Button's onClick and an EventTrigger's entries run their listeners when invoked.
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine.Events
 {
@@ -14,8 +12,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction> listeners = new List<UnityAction>();
 		public void AddListener(UnityAction a) { listeners.Add(a); }
-		public void RemoveListener(UnityAction a) { listeners.Remove(a); }
-		public void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke() { foreach (UnityAction a in listeners.ToList()) a(); }
 	}
 
@@ -23,8 +19,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> a) { listeners.Add(a); }
-		public void RemoveListener(UnityAction<T0> a) { listeners.Remove(a); }
-		public void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke(T0 arg) { foreach (UnityAction<T0> a in listeners.ToList()) a(arg); }
 	}
 }
@@ -37,52 +31,24 @@ namespace UnityEngine.UI
 	{
 		public Color color = Color.white;
 		public bool raycastTarget = true;
-		public Material material;
-		public RectTransform rectTransform { get { return (RectTransform)transform; } }
-		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color.a = alpha; }
-		public void SetAllDirty() { }
 	}
-	public class MaskableGraphic : Graphic { public bool maskable = true; }
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		public string text = string.Empty;
-		public Font font;
-		public int fontSize = 14;
-		public FontStyle fontStyle;
-		public TextAnchor alignment;
-		public bool resizeTextForBestFit;
-		public bool supportRichText = true;
-		public float lineSpacing = 1f;
-		public float preferredWidth { get { return text.Length * fontSize * 0.5f; } }
-		public float preferredHeight { get { return (text.Split('\n').Length) * fontSize * 1.2f; } }
 	}
 
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+		public enum Type { Filled }
 		public Sprite sprite;
-		public Sprite overrideSprite;
 		public Type type;
-		public FillMethod fillMethod;
 		public float fillAmount = 1f;
-		public bool fillClockwise = true;
-		public int fillOrigin;
-		public bool preserveAspect;
-		public void SetNativeSize() { }
 	}
-
-	public class RawImage : MaskableGraphic { public Texture texture; }
 
 	public class Selectable : Behaviour
 	{
 		public bool interactable = true;
-		public Graphic targetGraphic;
-		public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } }
 	}
 
 	public class Button : Selectable
@@ -93,124 +59,43 @@ namespace UnityEngine.UI
 		public void Press() { if (interactable && isActiveAndEnabled) onClick.Invoke(); }
 	}
 
-	public class Toggle : Selectable
-	{
-		public class ToggleEvent : UnityEvent<bool> { }
-		public ToggleEvent onValueChanged = new ToggleEvent();
-		bool value;
-		public bool isOn { get { return value; } set { if (this.value != value) { this.value = value; onValueChanged.Invoke(value); } } }
-	}
-
 	public class Slider : Selectable
 	{
-		public class SliderEvent : UnityEvent<float> { }
-		public SliderEvent onValueChanged = new SliderEvent();
-		public float minValue = 0f, maxValue = 1f;
-		public bool wholeNumbers;
 		float v;
-		public float value
-		{
-			get { return v; }
-			set
-			{
-				float n = Mathf.Clamp(wholeNumbers ? Mathf.Round(value) : value, minValue, maxValue);
-				if (n != v) { v = n; onValueChanged.Invoke(n); }
-			}
-		}
-		public float normalizedValue { get { return Mathf.InverseLerp(minValue, maxValue, v); } set { this.value = Mathf.Lerp(minValue, maxValue, value); } }
+		public float value { get { return v; } set { v = Mathf.Clamp01(value); } }
 	}
 
 	public class InputField : Selectable
 	{
-		public class SubmitEvent : UnityEvent<string> { }
-		public class OnChangeEvent : UnityEvent<string> { }
-		public SubmitEvent onEndEdit = new SubmitEvent();
-		public OnChangeEvent onValueChanged = new OnChangeEvent();
-		public int characterLimit;
-		public Text textComponent;
-		public Text placeholder;
 		string t = string.Empty;
-		public string text
-		{
-			get { return t; }
-			set
-			{
-				string n = value ?? string.Empty;
-				if (characterLimit > 0 && n.Length > characterLimit) n = n.Substring(0, characterLimit);
-				if (n != t) { t = n; onValueChanged.Invoke(n); }
-			}
-		}
+		public string text { get { return t; } set { t = value ?? string.Empty; } }
 	}
 
 	public class ScrollRect : Behaviour
 	{
-		public class ScrollRectEvent : UnityEvent<Vector2> { }
 		public RectTransform content;
-		public RectTransform viewport;
-		public bool horizontal = true, vertical = true;
-		public bool inertia = true;
-		public Vector2 velocity;
-		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
-		public float verticalNormalizedPosition { get; set; }
-		public float horizontalNormalizedPosition { get; set; }
-		public Vector2 normalizedPosition { get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); } set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; } }
-		public void StopMovement() { velocity = Vector2.zero; }
+		public void StopMovement() { }
 	}
 
-	public class Mask : Behaviour { public bool showMaskGraphic = true; }
-	public class RectMask2D : Behaviour { }
-	public class LayoutElement : Behaviour { public float preferredHeight = -1, preferredWidth = -1, minHeight = -1, minWidth = -1, flexibleHeight = -1, flexibleWidth = -1; public bool ignoreLayout; }
-	public class ContentSizeFitter : Behaviour { }
-	public class HorizontalLayoutGroup : Behaviour { public float spacing; }
-	public class VerticalLayoutGroup : Behaviour { public float spacing; }
-	public class GridLayoutGroup : Behaviour { public Vector2 cellSize, spacing; }
-	public class Shadow : Behaviour { public Color effectColor = new Color(0, 0, 0, 0.5f); public Vector2 effectDistance = new Vector2(1, -1); }
-	public class Outline : Shadow { }
+	public class LayoutElement : Behaviour { public float preferredHeight = -1, preferredWidth = -1; }
+	public class Outline : Behaviour { public Color effectColor = new Color(0, 0, 0, 0.5f); }
 	public class GraphicRaycaster : Behaviour { }
-	public class CanvasScaler : Behaviour { }
-
-	public static class LayoutRebuilder
-	{
-		public static void ForceRebuildLayoutImmediate(RectTransform rect) { }
-		public static void MarkLayoutForRebuild(RectTransform rect) { }
-	}
 }
 
 namespace UnityEngine.EventSystems
 {
 	using UnityEngine.Events;
 
-	public class BaseEventData
-	{
-		public GameObject selectedObject;
-		public bool used;
-		public void Use() { used = true; }
-	}
+	public class BaseEventData { }
 
 	public class PointerEventData : BaseEventData
 	{
-		public int pointerId;
-		public Vector2 position;
 		public Vector2 delta;
-		public Vector2 pressPosition;
-		public GameObject pointerPress;
-		public GameObject pointerEnter;
-		public bool dragging;
-		public int clickCount = 1;
-		public Vector2 scrollDelta;
-		public bool IsScrolling() { return scrollDelta.sqrMagnitude > 0f; }
+		public bool IsScrolling() { return false; }
 		public PointerEventData(EventSystem system = null) { }
 	}
 
-	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected, Select, Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel }
-
-	public interface IEventSystemHandler { }
-	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+	public enum EventTriggerType { PointerDown, PointerUp, PointerClick }
 
 	public class EventTrigger : MonoBehaviour
 	{
@@ -240,16 +125,9 @@ namespace UnityEngine.EventSystems
 				if (cur == null) cur = FindObjectOfType<EventSystem>() ?? new GameObject("EventSystem").AddComponent<EventSystem>();
 				return cur;
 			}
-			set { cur = value; }
 		}
 		/// <summary>Set by the host when a touch lands on a UI element rather than the stage.</summary>
 		public static bool pointerOverUI;
-		public bool IsPointerOverGameObject() { return pointerOverUI; }
 		public bool IsPointerOverGameObject(int pointerId) { return pointerOverUI; }
-		public GameObject currentSelectedGameObject;
-		public void SetSelectedGameObject(GameObject g) { currentSelectedGameObject = g; }
 	}
-
-	public class PhysicsRaycaster : Behaviour { }
-	public class StandaloneInputModule : Behaviour { }
 }
