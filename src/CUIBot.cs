@@ -239,12 +239,6 @@ public class CUIBot : MonoBehaviour
 		menuButtonImage.color = value ? CConst.instance.whiteEnabled : CConst.instance.whiteTransparent;
 	}
 
-	public void MenuButtonPointerDown()
-	{
-		if (menuButtonEnabled)
-			menuButtonImage.color = CConst.instance.whiteDisabled;
-	}
-
 	public void MenuButtonClicked()
 	{
 		if (!menuButtonEnabled)

@@ -62,22 +62,12 @@ public class CUIChatPopup : MonoBehaviour
 		CUIMenu.instance.ProcessingStackMenu();
 	}
 
-	public void AcceptButtonPointerDown()
-	{
-		acceptButtonImage.color = CConst.instance.whiteDisabled;
-	}
-
 	public void AcceptButtonPointerUp()
 	{
 		acceptButtonImage.color = CConst.instance.whiteEnabled;
 		CSound.instance.PlaySfx("Button-Click");
 		CChat.instance.ApplyChatEffect(1d);
 		CUIMenu.instance.PopMenu();
-	}
-
-	public void GemButtonPointerDown()
-	{
-		gemButtonImage.color = CConst.instance.whiteDisabled;
 	}
 
 	public void GemButtonPointerUp()
@@ -98,11 +88,6 @@ public class CUIChatPopup : MonoBehaviour
 			CUIMenu.instance.AddStack("BuyGem");
 			CUIMenu.instance.ProcessingStackMenu();
 		}
-	}
-
-	public void DeclineButtonPointerDown()
-	{
-		declineButtonImage.color = CConst.instance.whiteDisabled;
 	}
 
 	public void DeclineButtonPointerUp()

@@ -72,12 +72,6 @@ public class CUITop : MonoBehaviour
 		CUIBonusBaloon.instance.ShowBonusBaloonByBonusNotif(topIconBaloonTypes[topIconIndex], highlightType);
 	}
 
-	public void TopIconClicked(int topIconIndex)
-	{
-		CSound.instance.PlaySfx("Button-Click");
-		CUIBonusBaloon.instance.ShowBonusBaloon(topIconBaloonTypes[topIconIndex]);
-	}
-
 	public void LovePointClicked()
 	{
 		CSound.instance.PlaySfx("Button-Click");

@@ -88,11 +88,6 @@ public class CUITravel : MonoBehaviour
 		scrollRect.content.anchoredPosition += delta;
 	}
 
-	public void CraftButtonPointerDown()
-	{
-		craftButtonImage.color = CConst.instance.whiteDisabled;
-	}
-
 	public void CraftButtonPointerUp()
 	{
 		craftButtonImage.color = CConst.instance.whiteEnabled;
@@ -103,11 +98,6 @@ public class CUITravel : MonoBehaviour
 			CUIMenu.instance.AddStack("Merchandise");
 			CUIMenu.instance.ProcessingStackMenu();
 		}
-	}
-
-	public void TravelButtonPointerDown()
-	{
-		travelButtonImage.color = CConst.instance.whiteDisabled;
 	}
 
 	public void TravelButtonPointerUp()

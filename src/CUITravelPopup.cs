@@ -89,15 +89,6 @@ public class CUITravelPopup : MonoBehaviour
 		closeImage.color = value ? CConst.instance.whiteEnabled : CConst.instance.whiteDisabled;
 	}
 
-	public void CloseTravelPointerUp()
-	{
-		if (buttonActionEnabled)
-		{
-			CSound.instance.PlaySfx("Button-Click");
-			CUIMenu.instance.PopMenu();
-		}
-	}
-
 	public void PlayHideAnim()
 	{
 		travelAnimator.Play("Travel-Hide");

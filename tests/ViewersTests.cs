@@ -147,9 +147,8 @@ public class ViewersTests
 
 		double earning = CLoveBottle.instance.offlineEarningValue;
 		lovePoint = CGame.instance.lovePoint;
-		// What the bottle tap opens once tutorial group 141 (offline earnings) is done.
-		h.Do("call CUIMenu.AddStack Offline");
-		h.Do("call CUIMenu.ProcessingStackMenu");
+		h.Do("call CUILoveBottle.LoveBottlePointerUp");
+		h.Do("wait 1");
 		Assert.Contains("buttonText = \"Collect\"", h.Do("show CUIMenuOffline"));
 		h.Do("call CUIMenuOffline.ButtonOkPointerUp");
 		h.Do("wait 1");
