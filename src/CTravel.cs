@@ -58,6 +58,10 @@ public class CTravel : MonoBehaviour, IPermanentData
 		CViewerList.instance.ResetForTravel();
 		CSouvenirList.instance.ResetForTravel();
 		CLoveBottle.instance.ResetForTravel();
+		foreach (CBonusNotificationData data in CUIBonusNotification.instance.bonusNotificationList)
+		{
+			CBonus.instance.RemoveTemporaryBonus(data.source, data.id, data.effect, false);
+		}
 		CUIBonusNotification.instance.ResetForTravel();
 
 		CGame.instance.currentLocation = destination;

@@ -23,6 +23,8 @@ public class TravelTests
 		Host h = TestGame.StartInGameplay(dir);
 		CPlayer.instance.level = 15;
 		CViewerList.instance.viewerList["Mouse"] = 3;
+		double viewerRate = CGame.instance.GetViewerBonusRate();
+		CBonus.instance.AddBonusFromJsON("{\"source\":\"perk\",\"id\":\"perks05\",\"type\":\"bn-viewer-up\",\"value\":1,\"duration\":300}");
 		h.Do("call CUITravel.TravelButtonPointerUp");
 		h.Wait(0.5f);
 		Assert.Contains("You will earn 3 merchandise points", h.Do("show CUITravelPopup"));
@@ -41,6 +43,7 @@ public class TravelTests
 		Assert.Equal("Bali", CGame.instance.currentLocation);
 		Assert.Equal(0, CViewerList.instance.viewerList["Mouse"]);
 		Assert.Equal(3d, CMerchandise.instance.merchandisePoint);
+		Assert.Equal(viewerRate, CGame.instance.GetViewerBonusRate(), 6);
 
 		TestGame.StartInGameplay(dir);
 		Assert.Equal("Bali", CGame.instance.currentLocation);
