@@ -336,7 +336,16 @@ public class CBonus : MonoBehaviour, IPermanentData {
 		isPermanentDataLoaded = true;
 	}
 
-	public void SaveCloudData(ref Dictionary<string, string> data) {}
-	public void LoadCloudData(Dictionary<string, string> data) {}
+	// the cloud carries the lasting bonuses; running ones end on a cloud load, as the bonus panel's do
+	public void SaveCloudData(ref Dictionary<string, string> data) {
+		foreach (KeyValuePair<string, double> pair in merchandiseBonusList) data.Add("merchandiseBonus_" + pair.Key, pair.Value.ToString("R"));
+		foreach (KeyValuePair<string, double> pair in souvenirBonusList) data.Add("souvenirBonus_" + pair.Key, pair.Value.ToString("R"));
+	}
+
+	public void LoadCloudData(Dictionary<string, string> data) {
+		InitData();
+		foreach (string key in data.Keys.Where(k => k.StartsWith("merchandiseBonus_"))) merchandiseBonusList[key.Substring(17)] = Convert.ToDouble(data[key]);
+		foreach (string key in data.Keys.Where(k => k.StartsWith("souvenirBonus_"))) souvenirBonusList[key.Substring(14)] = Convert.ToDouble(data[key]);
+	}
 	#endregion
 }

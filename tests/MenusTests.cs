@@ -205,6 +205,8 @@ public class MenusTests
 		Assert.Contains("_cloudStatusText = \"Cloud load failed.\"", h.Do("show CUIMenuCloudSave"));
 		CStatistic.instance.AddStatisticData("stat027", 7);
 		CAchievement.instance.UpdateAchievement("Ach06", 3);
+		CMerchandise.instance.AddNewMerchandise("Bunbu Pin");
+		CBonus.instance.UpdateSouvenirBonus("svnBonus2", 0.1);
 		h.Do("call CUIMenuCloudSave.CloudSavePointerUp");
 		h.Wait(0.5f);
 		Assert.Contains("_cloudStatusText = \"Saved to the cloud.\"", h.Do("show CUIMenuCloudSave"));
@@ -216,6 +218,7 @@ public class MenusTests
 		for (int i = 0; i < 20 && TestGame.Scene != "Gameplay"; i++) h.Wait(0.5f);
 		Assert.Equal(7d, CStatistic.instance.statisticData["stat027"]);
 		Assert.Equal(3d, CAchievement.instance.achievementList["Ach06"].progress);
+		Assert.Equal(0.15, CBonus.instance.GetTotalBonusByBonusType("viewer"), 6);
 		Environment.SetEnvironmentVariable("CLOUD_SERVER_PATH", null);
 	}
 
