@@ -72,6 +72,7 @@ public class CMission : MonoBehaviour, IPermanentData
 	{
 		activeMission.currentTarget = Math.Max(activeMission.currentTarget - amount, 0);
 		SaveData();
+		CUIBot.instance.UpdateMissionDisplay(false);
 	}
 
 	public bool IsMissionCompleted()

@@ -57,6 +57,7 @@ public class MenusTests
 		h.Wait(16f);
 		h.Do("call CLoveBottle.CollectLoveBottle");
 		Assert.True(CMission.instance.IsMissionCompleted());
+		Assert.Contains("missionText = \"Mission complete! Claim your reward.\"", h.Do("show CUIBot"));
 		Open(h, "MissionMenuClicked");
 		Assert.Contains("missionText = \"Mission complete! Claim your reward.\"", h.Do("show CUIMenuMission"));
 		int gem = CGame.instance.gem;
