@@ -258,8 +258,14 @@ public class CBonus : MonoBehaviour, IPermanentData {
 		return bonusDownTypeDict.ContainsKey(bonusType) ? GetTemporaryBonus(bonusDownTypeDict[bonusType]) : 0d;
 	}
 
+	// superstar's bonus of a bonus type, held by the bonus panel while superstar lasts
+	private double GetSuperstarBonus(string bonusType) {
+		return CUIBonusNotification.instance.bonusNotificationList.Where(b => b.isSuperstarEffect && b.type == bonusUpTypeDict[bonusType]).Sum(b => b.effect);
+	}
+
 	public string GetTotalBonusTextByBonusType(string bonusType) {
-		double value = (1d + GetTotalBonusByBonusType(bonusType)) * Math.Max(0d, 1d - GetTotalDecreaseByBonusType(bonusType)) - 1d;
+		double value = (1d + GetTotalBonusByBonusType(bonusType)) * (1d + GetSuperstarBonus(bonusType))
+			* Math.Max(0d, 1d - GetTotalDecreaseByBonusType(bonusType)) - 1d;
 		if (Math.Abs(value) < 1e-9) {
 			return string.Empty;
 		}

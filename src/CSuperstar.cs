@@ -9,6 +9,7 @@ public class CSuperstar : MonoBehaviour
 	public int currSuperstarLevel;
 	public float currTapCount;
 
+	private string[] bonusTypes = { "bn-tap-up", "bn-viewer-up", "bn-critmult-up" };
 	private float decreaseDelay = 1f;
 	private float currentIdleTick;
 	private bool isDecreasing;
@@ -117,12 +118,46 @@ public class CSuperstar : MonoBehaviour
 	private void ChangeLevel(int level)
 	{
 		bool wasInSuperstar = InSuperstar();
+		double[] oldBonuses = GetBonuses();
 		currSuperstarLevel = level;
 
 		if (wasInSuperstar != InSuperstar())
 		{
 			CViewerList.instance.SetHype(InSuperstar());
 		}
+		UpdateBonusNotification(oldBonuses);
 		CGame.instance.CalculateViewerIncomePerSecond();
+	}
+
+	private double[] GetBonuses()
+	{
+		return new double[] { GetTapBonus(), GetViewerBonus(), GetCritMultBonus() };
+	}
+
+	// each superstar bonus stands in the bonus panel while it lasts
+	private void UpdateBonusNotification(double[] oldBonuses)
+	{
+		double[] bonuses = GetBonuses();
+		for (int i = 0; i < bonusTypes.Length; i++)
+		{
+			if (bonuses[i] == oldBonuses[i])
+			{
+				continue;
+			}
+
+			CUIBonusNotification.instance.RemoveSuperstarBonus(bonusTypes[i]);
+			if (bonuses[i] > 0d)
+			{
+				CBonusNotificationData data = new CBonusNotificationData();
+				data.type = bonusTypes[i];
+				data.source = "superstar";
+				data.id = bonusTypes[i];
+				data.effect = bonuses[i];
+				data.tick = data.duration = float.MaxValue;
+				data.isSuperstarEffect = true;
+				CUIBonusNotification.instance.AddTemporaryBonus(data);
+			}
+			CUIBonusBaloon.instance.UpdateBonusBaloonWithType(bonusTypes[i]);
+		}
 	}
 }

@@ -109,9 +109,13 @@ public class ViewersTests
 	{
 		Host h = StartGameplay();
 		double tapRate = CGame.instance.GetTapBonusRate();
+		double viewerRate = CGame.instance.GetViewerBonusRate();
 		for (int i = 0; i < 20; i++) h.Do("touch 400 700");
 		Assert.Equal(1, CSuperstar.instance.currSuperstarLevel);
 		Assert.True(CGame.instance.GetTapBonusRate() > tapRate);
+		Assert.Equal(viewerRate, CGame.instance.GetViewerBonusRate(), 6);
+		h.Do("call CUIBonusBaloon.ShowBonusBaloon Superstar \"\"");
+		Assert.Contains("_bonusText = \"x1.5\"", h.Do("show CUIBonusRect#1"));
 
 		h.Do("call CUIMenu.AddStack Superstar");
 		h.Do("call CUIMenu.ProcessingStackMenu");
@@ -121,6 +125,7 @@ public class ViewersTests
 		h.Do("wait 10");
 		Assert.Equal(0, CSuperstar.instance.currSuperstarLevel);
 		Assert.Equal(tapRate, CGame.instance.GetTapBonusRate(), 6);
+		Assert.Empty(CUIBonusNotification.instance.bonusNotificationList);
 	}
 
 	[Fact]
