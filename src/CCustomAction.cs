@@ -123,6 +123,9 @@ public class CCustomAction : MonoBehaviour, IPermanentData {
 
 	public void FacebookLogin(bool isSetProfile) {
 		FB.LogInWithReadPermissions(new List<string>() { "public_profile" }, (ILoginResult result) => {
+			if (FB.IsLoggedIn) {
+				GiveShopReward("FBLogin");
+			}
 			if (FB.IsLoggedIn && isSetProfile) {
 				StartCoroutine(SetProfile());
 			}

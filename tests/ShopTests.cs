@@ -97,6 +97,12 @@ public class ShopTests
 		Tap(host, "CUIShopElement#" + ElementOf("tw01") + ".Button");
 		host.Wait(3f);
 		Assert.Equal(5, CGame.instance.gem);
+
+		Tap(host, "CUIShopElement#" + ElementOf("fb01") + ".Button");
+		Tap(host, "CUIShopElement#" + ElementOf("fb01") + ".Button");
+		host.Wait(3f);
+		Assert.Equal(25, CGame.instance.gem);
+		Assert.Contains("buttonText1 = \"DONE\"", host.Do("show CUIShopElement#" + ElementOf("fb01")));
 	}
 
 	[Fact]
