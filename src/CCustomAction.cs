@@ -44,7 +44,7 @@ public class CCustomAction : MonoBehaviour, IPermanentData {
 		if (value.maxAction > 0 && GetCounter(action).counter >= value.maxAction) {
 			return false;
 		}
-		if (action.StartsWith("VideoAds")) {
+		if (action == "VideoAds") {
 			return CAdsManager.instance.IsRVAdsAvailable();
 		}
 		return true;

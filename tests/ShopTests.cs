@@ -89,6 +89,10 @@ public class ShopTests
 		Assert.Equal(0, CGame.instance.gem);
 
 		host.Do("call CUIShop.ShopTabClicked 2");
+		Tap(host, "CUIShopElement#" + ElementOf("video01") + ".Button");
+		Assert.Equal("No video is available right now. Please try again later.", CUIMenu.instance.uiErrorScript.errorMessageText.text);
+		host.Do("call CUIMenu.PopMenu");
+		host.Wait(1f);
 		Tap(host, "CUIShopElement#" + ElementOf("tw01") + ".Button");
 		host.Wait(3f);
 		Assert.Equal(5, CGame.instance.gem);
