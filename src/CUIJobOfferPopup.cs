@@ -250,7 +250,8 @@ public class CUIJobOfferPopup : MonoBehaviour
 		}
 		else
 		{
-			CJobOffer.instance.AcceptOffer();
+			if(!isOfferHandled)
+				CJobOffer.instance.AcceptOffer();
 			CloseOfferPopupWithChecking();
 
 			currentButtonDisabledTick = 2f;

@@ -103,7 +103,7 @@ public class BonusTests
 	[Fact]
 	public void JobOfferShowsAcceptsAndCountsDaily()
 	{
-		Host h = StartGameplay();
+		Host h = StartGameplay(3);
 		// a showing chat holds the offer back: the player declines chats meanwhile
 		for (int i = 0; i < 100 && !CJobOffer.instance.uiJobOfferScript.offerIcon.activeSelf; i++)
 		{
@@ -133,6 +133,17 @@ public class BonusTests
 			h.Do("pause");
 			h.Do("resume");
 			h.Do("wait 1");
+			Assert.False(CJobOffer.instance.uiJobOfferPopupScript.gameObject.activeSelf);
+
+			// shown again: a second Accept after the 2 s lock only closes it
+			CJobOffer.instance.offerId = offerId;
+			h.Do("call CJobOffer.ShowOfferPopup");
+			h.Do("call CUIJobOfferPopup.AcceptButtonPointerUp");
+			int opened = Application.openedUrls.Count;
+			h.Do("wait 2.5");
+			h.Do("call CUIJobOfferPopup.AcceptButtonPointerUp");
+			h.Do("wait 1");
+			Assert.Equal(opened, Application.openedUrls.Count);
 			Assert.False(CJobOffer.instance.uiJobOfferPopupScript.gameObject.activeSelf);
 		}
 	}
