@@ -23,6 +23,8 @@ public class CUIChatPopup : MonoBehaviour
 
 	private double gemMultiplier;
 
+	private bool isChatHandled;
+
 	public void ShowChatPopup()
 	{
 		if(!DConstant.GetDoubleValueOf("CHAT_GEM_MULTIPLIER", out gemMultiplier))
@@ -45,6 +47,8 @@ public class CUIChatPopup : MonoBehaviour
 		gemButton.SetActive(chatValue.isGood);
 		gemCostText.text = CChat.instance.GetChatGemCost().ToString();
 
+		isChatHandled = false;
+
 		CConst.instance.popupBlackbox.SetActive(true);
 		gameObject.SetActive(true);
 		animator.Play("Chat-Popup");
@@ -65,6 +69,10 @@ public class CUIChatPopup : MonoBehaviour
 	public void AcceptButtonPointerUp()
 	{
 		acceptButtonImage.color = CConst.instance.whiteEnabled;
+		if(isChatHandled)
+			return;
+
+		isChatHandled = true;
 		CSound.instance.PlaySfx("Button-Click");
 		CChat.instance.ApplyChatEffect(1d);
 		CUIMenu.instance.PopMenu();
@@ -73,11 +81,15 @@ public class CUIChatPopup : MonoBehaviour
 	public void GemButtonPointerUp()
 	{
 		gemButtonImage.color = CConst.instance.whiteEnabled;
+		if(isChatHandled)
+			return;
+
 		CSound.instance.PlaySfx("Button-Click");
 
 		int gemCost = CChat.instance.GetChatGemCost();
 		if(CGame.instance.gem >= gemCost)
 		{
+			isChatHandled = true;
 			CGame.instance.UpdateGemValue(-gemCost);
 			CChat.instance.ApplyChatEffect(gemMultiplier, true);
 			CUIMenu.instance.PopMenu();
@@ -93,6 +105,10 @@ public class CUIChatPopup : MonoBehaviour
 	public void DeclineButtonPointerUp()
 	{
 		declineButtonImage.color = CConst.instance.whiteEnabled;
+		if(isChatHandled)
+			return;
+
+		isChatHandled = true;
 		CSound.instance.PlaySfx("Button-Click");
 		CChat.instance.ApplyChatEffect(0d);
 		CUIMenu.instance.PopMenu();

@@ -60,6 +60,8 @@ public class BonusTests
 		double lovePoint = CGame.instance.lovePoint;
 		int gem = CGame.instance.gem;
 		h.Do("call CUIChatPopup.AcceptButtonPointerUp");
+		h.Do("wait 0.2");
+		h.Do("call CUIChatPopup.AcceptButtonPointerUp");
 		h.Do("wait 3");
 		Assert.False(CChat.instance.isShowPopup);
 		if (chat.uiBonusType == "lp+") Assert.True(CGame.instance.lovePoint > lovePoint);
@@ -84,9 +86,11 @@ public class BonusTests
 		h.Do("call CUIMenu.PopMenu");
 		h.Do("wait 1");
 
-		CGame.instance.UpdateGemValue(5);
+		CGame.instance.UpdateGemValue(6);
 		h.Do("call CUIChatPopup.GemButtonPointerUp");
-		Assert.Equal(2, CGame.instance.gem);
+		h.Do("wait 0.2");
+		h.Do("call CUIChatPopup.GemButtonPointerUp");
+		Assert.Equal(3, CGame.instance.gem);
 		h.Do("wait 1");
 		Assert.Equal(0, CUIMenu.instance.GetStackCount());
 
@@ -96,7 +100,7 @@ public class BonusTests
 		h.Do("call CUIChatPopup.DeclineButtonPointerUp");
 		h.Do("wait 3");
 		Assert.Equal(0, CUIMenu.instance.GetStackCount());
-		Assert.Equal(2, CGame.instance.gem);
+		Assert.Equal(3, CGame.instance.gem);
 		Assert.Equal(count, CUIBonusNotification.instance.bonusNotificationList.Count);
 	}
 
