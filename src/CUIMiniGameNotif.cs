@@ -64,7 +64,7 @@ public class CUIMiniGameNotif : MonoBehaviour
     private void Start()
     {
         CMiniGame.Instance.ProcessSavedData();
-        CMiniGame.Instance.SaveData();
+        CPermanentStorage.instance.SaveData();
         SetMiniGameNotifEnabled(!PlayerPrefs.HasKey("HAS_PLAY_MINIGAME") && CanShowMiniGameNotif());
         RandomizeShowDuration();
 

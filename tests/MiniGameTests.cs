@@ -127,7 +127,7 @@ public class MiniGameTests
 		int gems = CGame.instance.gem;
 		Assert.True(gems >= 5);
 
-		h.Do("pause");
+		// stopped shortly after Claim, with no pause or quit to save
 		TestGame.StartInGameplay(dir);
 		h.Wait(1f);
 		Assert.Equal(gems, CGame.instance.gem);
