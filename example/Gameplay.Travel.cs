@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 public static partial class Scenes
 {
@@ -47,6 +48,16 @@ public static partial class Scenes
 		uiTravelPopup.travelPopup.SetActive(false);
 		uiTravelPopup.selector.SetActive(false);
 		uiTravelPopup.travelAnimator.AddEvent("Travel-Hide", uiTravelPopup.HideTravelPopup);
+		// the close button: pointer down / up as the scene's EventTrigger calls them
+		EventTrigger closeTrigger = uiTravelPopup.closeImage.gameObject.AddComponent<EventTrigger>();
+		EventTrigger.Entry closeDown = new EventTrigger.Entry();
+		closeDown.eventID = EventTriggerType.PointerDown;
+		closeDown.callback.AddListener((data) => uiTravelPopup.CloseTravelPointerDown());
+		closeTrigger.triggers.Add(closeDown);
+		EventTrigger.Entry closeUp = new EventTrigger.Entry();
+		closeUp.eventID = EventTriggerType.PointerUp;
+		closeUp.callback.AddListener((data) => uiTravelPopup.CloseTravelPointerUp());
+		closeTrigger.triggers.Add(closeUp);
 
 		uiMerchandisePopup.merchandisePopup.SetActive(false);
 		uiMerchandisePopup.merchandiseAnimator.AddEvent("Merchandise-Hide", uiMerchandisePopup.HideMerchandisePopup);

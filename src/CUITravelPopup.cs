@@ -89,6 +89,24 @@ public class CUITravelPopup : MonoBehaviour
 		closeImage.color = value ? CConst.instance.whiteEnabled : CConst.instance.whiteDisabled;
 	}
 
+	public void CloseTravelPointerDown()
+	{
+		if (buttonActionEnabled)
+		{
+			closeImage.color = CConst.instance.whiteDisabled;
+		}
+	}
+
+	public void CloseTravelPointerUp()
+	{
+		if (buttonActionEnabled)
+		{
+			closeImage.color = CConst.instance.whiteEnabled;
+			CSound.instance.PlaySfx("Button-Click");
+			CUIMenu.instance.PopMenu();
+		}
+	}
+
 	public void PlayHideAnim()
 	{
 		travelAnimator.Play("Travel-Hide");

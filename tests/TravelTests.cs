@@ -25,6 +25,11 @@ public class TravelTests
 		CViewerList.instance.viewerList["Mouse"] = 3;
 		h.Do("call CUITravel.TravelButtonPointerUp");
 		h.Wait(0.5f);
+		h.Do("tap CUITravelPopup.closeImage");
+		h.Wait(1f);
+		Assert.False(CUIMenu.instance.uiTravelScript.travelPopup.activeSelf);
+		h.Do("call CUITravel.TravelButtonPointerUp");
+		h.Wait(0.5f);
 		Assert.Contains("You will earn 3 merchandise points", h.Do("show CUITravelPopup"));
 		h.Do("call CUITravelPopup.SelectorButtonPointerUp");
 		Assert.Contains("requireLvText = \"Lv.20 Required\"", h.Do("show CUIDestinationElement#3"));
