@@ -44,7 +44,7 @@ public class CCustomAction : MonoBehaviour, IPermanentData {
 		if (value.maxAction > 0 && GetCounter(action).counter >= value.maxAction) {
 			return false;
 		}
-		if (action.StartsWith("VideoAds")) {
+		if (action == "VideoAds") {
 			return CAdsManager.instance.IsRVAdsAvailable();
 		}
 		return true;
@@ -123,6 +123,9 @@ public class CCustomAction : MonoBehaviour, IPermanentData {
 
 	public void FacebookLogin(bool isSetProfile) {
 		FB.LogInWithReadPermissions(new List<string>() { "public_profile" }, (ILoginResult result) => {
+			if (FB.IsLoggedIn) {
+				GiveShopReward("FBLogin");
+			}
 			if (FB.IsLoggedIn && isSetProfile) {
 				StartCoroutine(SetProfile());
 			}

@@ -60,6 +60,8 @@ public class BonusTests
 		double lovePoint = CGame.instance.lovePoint;
 		int gem = CGame.instance.gem;
 		h.Do("call CUIChatPopup.AcceptButtonPointerUp");
+		h.Do("wait 0.2");
+		h.Do("call CUIChatPopup.AcceptButtonPointerUp");
 		h.Do("wait 3");
 		Assert.False(CChat.instance.isShowPopup);
 		if (chat.uiBonusType == "lp+") Assert.True(CGame.instance.lovePoint > lovePoint);
@@ -84,9 +86,11 @@ public class BonusTests
 		h.Do("call CUIMenu.PopMenu");
 		h.Do("wait 1");
 
-		CGame.instance.UpdateGemValue(5);
+		CGame.instance.UpdateGemValue(6);
 		h.Do("call CUIChatPopup.GemButtonPointerUp");
-		Assert.Equal(2, CGame.instance.gem);
+		h.Do("wait 0.2");
+		h.Do("call CUIChatPopup.GemButtonPointerUp");
+		Assert.Equal(3, CGame.instance.gem);
 		h.Do("wait 1");
 		Assert.Equal(0, CUIMenu.instance.GetStackCount());
 
@@ -96,14 +100,14 @@ public class BonusTests
 		h.Do("call CUIChatPopup.DeclineButtonPointerUp");
 		h.Do("wait 3");
 		Assert.Equal(0, CUIMenu.instance.GetStackCount());
-		Assert.Equal(2, CGame.instance.gem);
+		Assert.Equal(3, CGame.instance.gem);
 		Assert.Equal(count, CUIBonusNotification.instance.bonusNotificationList.Count);
 	}
 
 	[Fact]
 	public void JobOfferShowsAcceptsAndCountsDaily()
 	{
-		Host h = StartGameplay();
+		Host h = StartGameplay(3);
 		// a showing chat holds the offer back: the player declines chats meanwhile
 		for (int i = 0; i < 100 && !CJobOffer.instance.uiJobOfferScript.offerIcon.activeSelf; i++)
 		{
@@ -133,6 +137,17 @@ public class BonusTests
 			h.Do("pause");
 			h.Do("resume");
 			h.Do("wait 1");
+			Assert.False(CJobOffer.instance.uiJobOfferPopupScript.gameObject.activeSelf);
+
+			// shown again: a second Accept after the 2 s lock only closes it
+			CJobOffer.instance.offerId = offerId;
+			h.Do("call CJobOffer.ShowOfferPopup");
+			h.Do("call CUIJobOfferPopup.AcceptButtonPointerUp");
+			int opened = Application.openedUrls.Count;
+			h.Do("wait 2.5");
+			h.Do("call CUIJobOfferPopup.AcceptButtonPointerUp");
+			h.Do("wait 1");
+			Assert.Equal(opened, Application.openedUrls.Count);
 			Assert.False(CJobOffer.instance.uiJobOfferPopupScript.gameObject.activeSelf);
 		}
 	}
