@@ -9,6 +9,7 @@ public static partial class Scenes
 	static readonly string[] corePropTabTypes = { "bg", "spk", "spt", "plr", "rf", "stg", "cst" };
 	const int corePropElementCount = 3;
 
+	static CConst coreConst;
 	static CGame coreGame;
 	static CPlayer corePlayer;
 	static DPropMaster corePropMaster;
@@ -23,7 +24,7 @@ public static partial class Scenes
 	static partial void AddCore()
 	{
 		SceneBuilder.Add<Camera>().tag = "MainCamera";
-		SceneBuilder.Add<CConst>();
+		coreConst = SceneBuilder.Add<CConst>();
 		coreGame = SceneBuilder.Add<CGame>();
 		corePlayer = SceneBuilder.Add<CPlayer>();
 		SceneBuilder.Add<CProps>();
@@ -89,6 +90,24 @@ public static partial class Scenes
 	static partial void ConfigureCore()
 	{
 		Camera.main.orthographicSize = 6.4f;
+		coreConst.whiteEnabled = Color.white;
+		coreConst.whiteDisabled = new Color(0.6f, 0.6f, 0.6f);
+		coreConst.whiteTransparent = new Color(1f, 1f, 1f, 0f);
+		coreConst.purpleButtonYellow = new Color(1f, 0.85f, 0.2f);
+		coreConst.purpleButtonDisabledLight = new Color(0.75f, 0.75f, 0.75f);
+		coreConst.purpleButtonDisabledDark = new Color(0.45f, 0.45f, 0.45f);
+		coreConst.yellowButtonBrownLight = new Color(0.6f, 0.35f, 0.1f);
+		coreConst.yellowButtonBrownDark = new Color(0.4f, 0.2f, 0f);
+		coreConst.yellowButtonDisabledLight = new Color(0.75f, 0.75f, 0.75f);
+		coreConst.yellowButtonDisabledDark = new Color(0.45f, 0.45f, 0.45f);
+		coreConst.brownEnabled2 = new Color(148f / 255, 81f / 255, 0f);
+		coreConst.brownDisabled2 = new Color(0.55f, 0.5f, 0.45f);
+		coreConst.redEnabled = new Color(222f / 255, 59f / 255, 59f / 255);
+		coreConst.redDisabled = new Color(0.6f, 0.4f, 0.4f);
+		coreConst.blueDisabled = new Color(0.4f, 0.45f, 0.6f);
+		coreConst.greenDisabled = new Color(0.4f, 0.55f, 0.4f);
+		coreConst.transparent = new Color(0f, 0f, 0f, 0f);
+		coreConst.popupBlackbox.SetActive(false);
 		coreGame.stageCollider.size = new Vector2(7.2f, 8f);
 
 		string[] iconIds = DPropMaster.propTable.Keys.Select(k => k.id).Concat(new[] { "disabled" }).ToArray();

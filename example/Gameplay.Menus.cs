@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -60,6 +61,11 @@ public static partial class Scenes
 		animator.AddEvent(name + "-Hide", processingStackMenu);
 	}
 
+	static FieldInfo MenuCloudField(string name)
+	{
+		return typeof(CUIMenuCloudSave).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+	}
+
 	static partial void ConfigureMenus()
 	{
 		string[] icons = { "Help-Tap", "Help-Viewer", "Help-Souvenir", "Help-Chat", "Help-Bottle", "Help-Merch", "Help-Travel" };
@@ -89,6 +95,10 @@ public static partial class Scenes
 			redeem.redeemRewardData[i].localizationId = 333000011 + i;
 		}
 		MenuHideEvents(redeem.animator, "Redeem", redeem.ProcessingStackMenu);
+		redeem.processingTextScript = redeem.processingText.AddComponent<CLoadingText>();
+		redeem.processingTextScript.loadingText = redeem.processingText.AddComponent<Text>();
+		redeem.processingText.SetActive(false);
+		redeem.inputField.onValueChanged.AddListener((text) => redeem.EditBoxValueChanged());
 
 		CUIMenuAchievement achievement = Object.FindObjectOfType<CUIMenuAchievement>();
 		achievement.animator.AddEvent("Achievement-Popup", achievement.SetActiveScrollRect);
@@ -111,9 +121,20 @@ public static partial class Scenes
 		MenuHideEvents(social.animator, "Social", social.ProcessingStackMenu);
 		CUIMenuCloudSave cloud = Object.FindObjectOfType<CUIMenuCloudSave>();
 		MenuHideEvents(cloud.GetComponentInChildren<Animator>(), "CloudSave", cloud.ProcessingStackMenu);
+		Text cloudStatus = (Text)MenuCloudField("_cloudStatusText").GetValue(cloud);
+		CLoadingText cloudStatusScript = cloudStatus.gameObject.AddComponent<CLoadingText>();
+		cloudStatusScript.loadingText = cloudStatus;
+		cloudStatusScript.enabled = false;
+		MenuCloudField("_cloudStatusTextScript").SetValue(cloud, cloudStatusScript);
 		CUISupportPopup support = Object.FindObjectOfType<CUISupportPopup>();
 		MenuHideEvents(support.animator, "SupportUs", support.ProcessingStackMenu);
 		CUICheatPopup cheat = Object.FindObjectOfType<CUICheatPopup>();
 		MenuHideEvents(cheat.animator, "Cheat", cheat.ProcessingStackMenu);
+
+		// every menu popup is hidden until a button opens it
+		GameObject[] popups = { main.mainPopup, mission.missionPopup, statistic.statisticPopup, achievement.achievementPopup,
+			setting.settingPopup, language.popup, helpPopup.popup, helpDetail.popup, credits.creditsPopup, social.popup,
+			(GameObject)MenuCloudField("_popup").GetValue(cloud), redeem.popup, support.popup, cheat.popup };
+		foreach (GameObject popup in popups) popup.SetActive(false);
 	}
 }

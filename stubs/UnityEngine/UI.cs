@@ -67,8 +67,15 @@ namespace UnityEngine.UI
 
 	public class InputField : Selectable
 	{
+		public class OnChangeEvent : UnityEvent<string> { }
+		/// <summary>Raised when the text changes (a player's typing or a set).</summary>
+		public OnChangeEvent onValueChanged = new OnChangeEvent();
 		string t = string.Empty;
-		public string text { get { return t; } set { t = value ?? string.Empty; } }
+		public string text
+		{
+			get { return t; }
+			set { if (t == (value ?? string.Empty)) return; t = value ?? string.Empty; onValueChanged.Invoke(t); }
+		}
 	}
 
 	public class ScrollRect : Behaviour
