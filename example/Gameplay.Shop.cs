@@ -1,4 +1,6 @@
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static partial class Scenes
@@ -122,8 +124,21 @@ public static partial class Scenes
 		buyGem.popup.SetActive(false);
 		buyGem.animator.AddEvent("BuyGem-Hide", buyGem.ProcessingStackMenu);
 
+		// the icon's image: pointer down / up as the scene's EventTrigger calls them
 		CUIFreeSpin freeSpin = Object.FindObjectOfType<CUIFreeSpin>();
+		ShopUnder(freeSpin.freeSpinIcon, freeSpin.freeSpinImage);
+		EventTrigger freeSpinTrigger = freeSpin.freeSpinImage.gameObject.AddComponent<EventTrigger>();
+		ShopTrigger(freeSpinTrigger, EventTriggerType.PointerDown, freeSpin.FreeSpinPointerDown);
+		ShopTrigger(freeSpinTrigger, EventTriggerType.PointerUp, freeSpin.FreeSpinClicked);
 		freeSpin.freeSpinIcon.SetActive(false);
+	}
+
+	static void ShopTrigger(EventTrigger trigger, EventTriggerType type, UnityAction action)
+	{
+		EventTrigger.Entry entry = new EventTrigger.Entry();
+		entry.eventID = type;
+		entry.callback.AddListener((data) => action());
+		trigger.triggers.Add(entry);
 	}
 
 	static void ShopUnder(GameObject parent, params Component[] children)
