@@ -48,8 +48,19 @@ public class Host
 			case "tap":
 				return Tap(arg);
 			case "touch":
-				EventSystem.pointerOverUI = false;
+				// while the tutorial's dim overlay is up, it takes the touch and the stage gets nothing
+				GameObject overlay = CTutorial.instance != null ? CTutorial.instance.tutorialBlockingObject : null;
+				EventSystem.pointerOverUI = overlay != null && overlay.activeInHierarchy;
 				Input.SetTouch(new Vector2(float.Parse(arg, CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture)));
+				if (EventSystem.pointerOverUI) Press(overlay);
+				else Engine.Step(Frame);
+				return string.Empty;
+			case "hold":
+				Input.Hold(new Vector2(float.Parse(arg, CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture)));
+				Engine.Step(Frame);
+				return string.Empty;
+			case "release":
+				Input.Release();
 				Engine.Step(Frame);
 				return string.Empty;
 			case "key":
@@ -138,6 +149,13 @@ public class Host
 		}
 		GameObject g = v as GameObject ?? (v as Component)?.gameObject;
 		if (g == null || !g.activeInHierarchy) return "nothing to tap at " + target + "\n";
+		Press(g);
+		return string.Empty;
+	}
+
+	// What the event system does for a finger put down and lifted on that UI element, then the frame.
+	static void Press(GameObject g)
+	{
 		EventTrigger trigger = g.GetComponent<EventTrigger>();
 		if (trigger != null)
 		{
@@ -148,7 +166,6 @@ public class Host
 		Button button = g.GetComponent<Button>();
 		if (button != null) button.Press();
 		Engine.Step(Frame);
-		return string.Empty;
 	}
 
 	static object Parse(string s, Type t)

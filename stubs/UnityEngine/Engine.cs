@@ -36,7 +36,7 @@ namespace UnityEngine
 			objects.Clear(); pendingAwake.Clear(); destroyQueue.Clear();
 			pendingLoad = null;
 			activeScene = new Scene(""); buildingScene = null;
-			Time.Reset(); Input.Clear(); PlayerPrefs.Reload();
+			Time.Reset(); Input.Release(); Input.Clear(); PlayerPrefs.Reload();
 		}
 
 		internal static IEnumerable<GameObject> AllObjects() { return objects.Where(g => !g.destroyed && !g.isPrefab).ToList(); }

@@ -31,7 +31,7 @@ namespace UnityEngine
 		internal static void Reset() { deltaTime = unscaledDeltaTime = time = realtimeSinceStartup = 0; timeScale = 1f; }
 	}
 
-	public enum TouchPhase { Began }
+	public enum TouchPhase { Began, Moved, Stationary }
 
 	public struct Touch
 	{
@@ -45,21 +45,35 @@ namespace UnityEngine
 	public static class Input
 	{
 		static Touch[] current = new Touch[0];
+		static Touch? held;
 		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
-		public static Touch[] touches { get { return current.ToArray(); } }
-		public static int touchCount { get { return current.Length; } }
+		public static Touch[] touches { get { return (held == null ? current : new[] { held.Value }.Concat(current)).ToArray(); } }
+		public static int touchCount { get { return touches.Length; } }
 		public static Vector3 mousePosition { get; set; }
 		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
 
 		/// <summary>Host: a touch for the next frame.</summary>
 		public static void SetTouch(Vector2 position, TouchPhase phase = TouchPhase.Began)
 		{
-			current = current.Concat(new[] { new Touch { fingerId = current.Length, position = position, phase = phase } }).ToArray();
+			current = current.Concat(new[] { new Touch { fingerId = touchCount, position = position, phase = phase } }).ToArray();
 			mousePosition = position;
 		}
+		/// <summary>Host: a finger put down, or the held one moved there; it stays down across frames until Release.</summary>
+		public static void Hold(Vector2 position)
+		{
+			held = new Touch { position = position, phase = held == null ? TouchPhase.Began : TouchPhase.Moved };
+			mousePosition = position;
+		}
+		/// <summary>Host: the held finger is lifted.</summary>
+		public static void Release() { held = null; }
 		/// <summary>Host: a key press for the next frame.</summary>
 		public static void SetKeyDown(KeyCode key) { keys.Add(key); }
-		internal static void Clear() { current = new Touch[0]; keys.Clear(); }
+		internal static void Clear()
+		{
+			current = new Touch[0];
+			keys.Clear();
+			if (held != null) held = new Touch { position = held.Value.position, phase = TouchPhase.Stationary };
+		}
 	}
 
 	public enum SystemLanguage { English, Indonesian }
