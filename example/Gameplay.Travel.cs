@@ -43,9 +43,11 @@ public static partial class Scenes
 
 		uiTravel.scrollRect.content = new GameObject("Content").GetComponent<RectTransform>();
 		uiTravel.scrollRect.content.SetParent(uiTravel.scrollRect.transform, false);
+		foreach (CUIMerchandiseElement e in uiTravel.merchandiseElements) e.transform.SetParent(uiTravel.scrollRect.content, false);
 
 		uiTravelPopup.travelPopup.SetActive(false);
 		uiTravelPopup.selector.SetActive(false);
+		foreach (CUIDestinationElement e in uiTravelPopup.destinationElements) e.transform.SetParent(uiTravelPopup.selector.transform, false);
 		uiTravelPopup.travelAnimator.AddEvent("Travel-Hide", uiTravelPopup.HideTravelPopup);
 
 		uiMerchandisePopup.merchandisePopup.SetActive(false);
