@@ -31,6 +31,8 @@ public class MenusTests
 	{
 		Host h = TestGame.StartInGameplay();
 		CAchievement.instance.UpdateAchievement("Ach06", 1);
+		Assert.False(CUIMenu.instance.uiMainScript.mainPopup.activeSelf || CUIMenu.instance.uiStatisticScript.statisticPopup.activeSelf);
+		Assert.False(CConst.instance.popupBlackbox.activeSelf);
 		Open(h, null);
 		string main = h.Do("show CUIMenuMain");
 		Assert.Contains("popupTitle = \"Menu\"", main);
@@ -140,12 +142,12 @@ public class MenusTests
 		int notif = PlayerPrefs.GetInt("NotifCheck");
 		h.Do("call CUIMenuSetting.NotificationPointerUp");
 		Assert.Equal(-notif, PlayerPrefs.GetInt("NotifCheck"));
-		Input.SetTouch(new Vector2(300, 300));
+		h.Do("hold 300 300");
 		h.Do("call CUIMenuSetting.MusicCirclePointerDown");
-		Input.SetTouch(new Vector2(100, 300));
-		h.Wait(0.05f);
+		h.Do("hold 230 300");
 		h.Do("call CUIMenuSetting.MusicCirclePointerUp");
-		Assert.True(CSound.instance.bgmVolume < 1f);
+		h.Do("release");
+		Assert.Equal(0.3f, CSound.instance.bgmVolume, 3);
 		Assert.Equal(CSound.instance.bgmVolume, PlayerPrefs.GetFloat("BGMVolume"));
 		h.Do("call CUIMenuSetting.RestorePurchasePointerUp");
 		h.Do("call CUIMenuSetting.CreditsButtonClicked");
@@ -201,6 +203,7 @@ public class MenusTests
 		Host h = Setting(TestGame.StartInGameplay(), "CloudPointerUp");
 		h.Do("call CUIMenuCloudSave.ConnectButtonPointerUp");
 		h.Do("call CUIMenuCloudSave.CloudLoadPointerUp");
+		Assert.Contains("_cloudStatusText = \"Loading", h.Do("show CUIMenuCloudSave"));
 		h.Wait(0.5f);
 		Assert.Contains("_cloudStatusText = \"Cloud load failed.\"", h.Do("show CUIMenuCloudSave"));
 		CStatistic.instance.AddStatisticData("stat027", 7);
@@ -232,10 +235,12 @@ public class MenusTests
 		CUIMenuRedeem redeem = CUIMenu.instance.uiRedeemScript;
 		redeem.inputField.text = "NOSUCHCODE";
 		h.Do("call CUIMenuRedeem.RedeemButtonPointerUp");
+		Assert.Equal("Processing", redeem.processingText.GetComponent<UnityEngine.UI.Text>().text);
 		h.Wait(0.2f);
 		Assert.Equal("Invalid code.", redeem.failedText.text);
 		int gem = CGame.instance.gem;
-		redeem.inputField.text = "GEMS50";
+		h.Do("call InputField.set_text gems50");
+		Assert.Equal("GEMS50", redeem.inputField.text);
 		h.Do("call CUIMenuRedeem.RedeemButtonPointerUp");
 		h.Wait(0.2f);
 		Assert.Equal("+50 gems", redeem.redeemRewardText.text);

@@ -125,7 +125,7 @@ public class ShopTests
 		string dir = TestGame.NewDataFolder();
 		Host host = TestGame.StartPastTutorial(dir);
 		Assert.True(CWheelSpin.instance.uiFreeSpinScript.freeSpinIcon.activeSelf);
-		host.Do("call CUIFreeSpin.FreeSpinClicked");
+		host.Do("tap CUIFreeSpin.freeSpinImage");
 		host.Wait(1f);
 		Assert.Contains("buttonText = \"FREE SPIN\"", host.Do("show CUIMenuSpin"));
 

@@ -26,6 +26,7 @@ public class TravelTests
 		h.Do("call CUITravel.TravelButtonPointerUp");
 		h.Wait(0.5f);
 		Assert.Contains("You will earn 3 merchandise points", h.Do("show CUITravelPopup"));
+		Assert.StartsWith("no active", h.Do("call CUIDestinationElement#2.ChooseLocation"));
 		h.Do("call CUITravelPopup.SelectorButtonPointerUp");
 		Assert.Contains("requireLvText = \"Lv.20 Required\"", h.Do("show CUIDestinationElement#3"));
 

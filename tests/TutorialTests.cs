@@ -51,7 +51,9 @@ public class TutorialTests
 		h.Do("key Escape");
 		Assert.Equal(0, CUIMenu.instance.GetStackCount());
 
-		Tap(h, T.tutorialBlockingObject);
+		h.Do("touch 360 640");
+		h.Wait(0.5f);
+		Assert.Equal(0d, CGame.instance.lovePoint);
 		Assert.Contains("earn <color=#FF0000>Love Points</color>.<color=#FFFFFF></color>", h.Do("show CTutorialDialog"));
 		Assert.Equal(1002, T.GetCurrentProgress());
 		Tap(h, T.tutorialBlockingObject);
@@ -83,6 +85,7 @@ public class TutorialTests
 		Assert.Equal(0, CUIBot.instance.GetCurrentTab());
 		Assert.True(T.GetMaskValueDictionary(4118));
 		Assert.Equal(CConst.instance.whiteDisabled, CWheelSpin.instance.uiFreeSpinScript.freeSpinImage.color);
+		Assert.NotEqual(CConst.instance.whiteEnabled, CWheelSpin.instance.uiFreeSpinScript.freeSpinImage.color);
 
 		h.Do("call CUIPlayer.UpgradePlayer");
 		h.Do("call CUIMenu.PopMenu");
