@@ -128,12 +128,12 @@ public static partial class Scenes
 		CUIFreeSpin freeSpin = Object.FindObjectOfType<CUIFreeSpin>();
 		ShopUnder(freeSpin.freeSpinIcon, freeSpin.freeSpinImage);
 		EventTrigger freeSpinTrigger = freeSpin.freeSpinImage.gameObject.AddComponent<EventTrigger>();
-		ShopTrigger(freeSpinTrigger, EventTriggerType.PointerDown, freeSpin.FreeSpinPointerDown);
-		ShopTrigger(freeSpinTrigger, EventTriggerType.PointerUp, freeSpin.FreeSpinClicked);
+		AddTrigger(freeSpinTrigger, EventTriggerType.PointerDown, freeSpin.FreeSpinPointerDown);
+		AddTrigger(freeSpinTrigger, EventTriggerType.PointerUp, freeSpin.FreeSpinClicked);
 		freeSpin.freeSpinIcon.SetActive(false);
 	}
 
-	static void ShopTrigger(EventTrigger trigger, EventTriggerType type, UnityAction action)
+	static void AddTrigger(EventTrigger trigger, EventTriggerType type, UnityAction action)
 	{
 		EventTrigger.Entry entry = new EventTrigger.Entry();
 		entry.eventID = type;

@@ -51,15 +51,10 @@ public static partial class Scenes
 		foreach (CUIDestinationElement e in uiTravelPopup.destinationElements) e.transform.SetParent(uiTravelPopup.selector.transform, false);
 		uiTravelPopup.travelAnimator.AddEvent("Travel-Hide", uiTravelPopup.HideTravelPopup);
 		// the close button: pointer down / up as the scene's EventTrigger calls them
+		uiTravelPopup.closeImage.transform.SetParent(uiTravelPopup.travelPopup.transform, false);
 		EventTrigger closeTrigger = uiTravelPopup.closeImage.gameObject.AddComponent<EventTrigger>();
-		EventTrigger.Entry closeDown = new EventTrigger.Entry();
-		closeDown.eventID = EventTriggerType.PointerDown;
-		closeDown.callback.AddListener((data) => uiTravelPopup.CloseTravelPointerDown());
-		closeTrigger.triggers.Add(closeDown);
-		EventTrigger.Entry closeUp = new EventTrigger.Entry();
-		closeUp.eventID = EventTriggerType.PointerUp;
-		closeUp.callback.AddListener((data) => uiTravelPopup.CloseTravelPointerUp());
-		closeTrigger.triggers.Add(closeUp);
+		AddTrigger(closeTrigger, EventTriggerType.PointerDown, uiTravelPopup.CloseTravelPointerDown);
+		AddTrigger(closeTrigger, EventTriggerType.PointerUp, uiTravelPopup.CloseTravelPointerUp);
 
 		uiMerchandisePopup.merchandisePopup.SetActive(false);
 		uiMerchandisePopup.merchandiseAnimator.AddEvent("Merchandise-Hide", uiMerchandisePopup.HideMerchandisePopup);
