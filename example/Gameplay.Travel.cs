@@ -51,7 +51,6 @@ public static partial class Scenes
 		foreach (CUIDestinationElement e in uiTravelPopup.destinationElements) e.transform.SetParent(uiTravelPopup.selector.transform, false);
 		uiTravelPopup.travelAnimator.AddEvent("Travel-Hide", uiTravelPopup.HideTravelPopup);
 		// the close button: pointer down / up as the scene's EventTrigger calls them
-		uiTravelPopup.closeImage.transform.SetParent(uiTravelPopup.travelPopup.transform, false);
 		EventTrigger closeTrigger = uiTravelPopup.closeImage.gameObject.AddComponent<EventTrigger>();
 		AddTrigger(closeTrigger, EventTriggerType.PointerDown, uiTravelPopup.CloseTravelPointerDown);
 		AddTrigger(closeTrigger, EventTriggerType.PointerUp, uiTravelPopup.CloseTravelPointerUp);

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -53,6 +54,7 @@ public static partial class Scenes
 		language.parentCanvas.SetActive(false);
 		language.popup.SetActive(false);
 		language.animator.AddEvent("Language-Hide", language.ProcessingStackMenu);
+		PopupParts(language.parentCanvas);
 	}
 
 	static void BuildComicStrip()
@@ -74,6 +76,25 @@ public static partial class Scenes
 		AddCore(); AddUI(); AddViewers(); AddTravel(); AddBonus(); AddMenus(); AddShop(); AddTutorial(); AddMiniGame();
 		SceneBuilder.Wire();
 		ConfigureCore(); ConfigureUI(); ConfigureViewers(); ConfigureTravel(); ConfigureBonus(); ConfigureMenus(); ConfigureShop(); ConfigureTutorial(); ConfigureMiniGame();
+		PopupParts();
+	}
+
+	/* Each popup's own parts sit inside the popup object that its Show/Hide set active; animators, which play while
+	   the popup is hidden, and the parts the code shows apart stay beside it. */
+	static void PopupParts(params GameObject[] apart)
+	{
+		foreach (MonoBehaviour script in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+		{
+			foreach (FieldInfo field in script.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+			{
+				GameObject popup = field.GetValue(script) as GameObject;
+				if (!field.Name.EndsWith("opup") || popup == null || popup.transform.parent != script.transform) continue;
+				foreach (Transform part in script.transform)
+				{
+					if (part != popup.transform && part.GetComponent<Animator>() == null && Array.IndexOf(apart, part.gameObject) < 0) part.SetParent(popup.transform, false);
+				}
+			}
+		}
 	}
 
 	static partial void AddCore();

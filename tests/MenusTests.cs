@@ -48,6 +48,8 @@ public class MenusTests
 		h.Do("call CUIMenuMain.CloseMainClicked");
 		h.Wait(1.5f);
 		Assert.Equal(0, CUIMenu.instance.GetStackCount());
+		Assert.Contains("popupTitle = \"Menu\" (hidden)", h.Do("show CUIMenuMain"));
+		Assert.Contains("(inactive)", h.Do("show CUIStatisticElement"));
 	}
 
 	[Fact]

@@ -30,6 +30,7 @@ public class TravelTests
 		h.Do("tap CUITravelPopup.closeImage");
 		h.Wait(1f);
 		Assert.False(CUIMenu.instance.uiTravelScript.travelPopup.activeSelf);
+		Assert.Contains("tapViewerBonusText = \"Your viewers and souvenirs start over\" (hidden)", h.Do("show CUITravelPopup"));
 		h.Do("call CUITravel.TravelButtonPointerUp");
 		h.Wait(0.5f);
 		Assert.Contains("You will earn 3 merchandise points", h.Do("show CUITravelPopup"));
