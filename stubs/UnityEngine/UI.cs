@@ -74,7 +74,7 @@ namespace UnityEngine.UI
 		public string text
 		{
 			get { return t; }
-			set { if (t == (value ?? string.Empty)) return; t = value ?? string.Empty; onValueChanged.Invoke(t); }
+			set { value = value ?? string.Empty; if (t == value) return; t = value; onValueChanged.Invoke(t); }
 		}
 	}
 
