@@ -380,7 +380,7 @@ public class CJobOffer : MonoBehaviour, IPermanentData
 
             // Load Data from Handler.
             offerCounterDict = jobOfferDataHandler.offerCounterDict;
-            if(offerCounterDict.Count != DOfferMaster.offerMasterTable.Count)
+            if(!System.Array.TrueForAll(DOfferMaster.GetAllOferIds(), offerCounterDict.ContainsKey))
             {
                 string[] allOfferIdList = DOfferMaster.GetAllOferIds();
                 for(int i = 0; i < allOfferIdList.Length; ++i)

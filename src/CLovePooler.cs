@@ -100,8 +100,8 @@ public class CLovePooler : MonoBehaviour
 
         targets[1] = (targets[0] + targets[3])*UnityEngine.Random.Range(random1Min, random1Max);
        
-        float rx = targets[2].x - targets[0].x;
-        float ry = targets[2].y - targets[0].y;
+        float rx = targets[3].x - targets[0].x;
+        float ry = targets[3].y - targets[0].y;
         float angle = UnityEngine.Random.Range(-random2, random2);
 
         if(rx>0)

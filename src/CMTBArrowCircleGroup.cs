@@ -54,6 +54,7 @@ public class CMTBArrowCircleGroup : MonoBehaviour
 	public void SetActive(int arrowCount)
 	{
 		gameObject.SetActive(true);
+		_shownArrowCount = 0;
 		for(int i = 0; i < _arrowCount; i++)
 		{
 			_arrowCircles[i].UpdateArrowSprite(null);

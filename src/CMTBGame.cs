@@ -217,7 +217,7 @@ public class CMTBGame : CBaseMiniGame {
     public override void UnloadMiniGameData() {
         base.UnloadMiniGameData();
         DMTBSequence.UnloadData();
-        DMTBLevelSequence.LoadData();
+        DMTBLevelSequence.UnloadData();
     }
     #endregion
 

@@ -71,6 +71,7 @@ public class CMerchandise : MonoBehaviour, IPermanentData
 		if (ownedMerchandise.ContainsKey(merchandiseName))
 		{
 			ownedMerchandise.Remove(merchandiseName);
+			refreshRevealCost = true;
 			
 			// Remove merchandise bonus
 			CBonus.instance.ChangeMerchandiseBonus(merchandiseName, 0);
@@ -308,6 +309,8 @@ public class CMerchandise : MonoBehaviour, IPermanentData
 		{
 			merchandisePoint = Convert.ToDouble(data["merchandisePoint"]);
 		}
+
+		refreshRevealCost = true;
 	}
 	#endregion
 }

@@ -24,6 +24,7 @@ public class CSound : MonoBehaviour
     private float crossFadeDuration = 2f;
 
     private Coroutine fadeOutCoroutine;
+    private Dictionary<int, Coroutine> callbackCoroutines = new Dictionary<int, Coroutine>();
 
     private WaitForEndOfFrame waitEndFrame = new WaitForEndOfFrame();
 
@@ -106,7 +107,7 @@ public class CSound : MonoBehaviour
             source.Play(delaySample);
         }
 
-        StartCoroutine(DelayedCallback(source.clip.length + delay, sourceIndex, callback));
+        callbackCoroutines[sourceIndex] = StartCoroutine(DelayedCallback(source.clip.length + delay, sourceIndex, callback));
     }
 
     private void PlaySoundWithCustomVolumeCallback(string clipName, float delay, float volume, AudioCallback callback)
@@ -127,7 +128,7 @@ public class CSound : MonoBehaviour
             source.Play(delaySample);
         }
 
-        StartCoroutine(DelayedCallback(source.clip.length + delay, sourceIndex, callback));
+        callbackCoroutines[sourceIndex] = StartCoroutine(DelayedCallback(source.clip.length + delay, sourceIndex, callback));
     }
 
     IEnumerator DelayedCallback(float time, int sourceIndex, AudioCallback callback)
@@ -236,6 +237,7 @@ public class CSound : MonoBehaviour
         }
         else
         {
+            source.enabled = false;
             PlaySoundWithCallback(clipName, 0, DisableAudioSouce);
             if (isCrossFade)
             {
@@ -333,6 +335,10 @@ public class CSound : MonoBehaviour
         {
             if (!audioSource[i].enabled)
             {
+                if (callbackCoroutines.ContainsKey(i))
+                {
+                    StopCoroutine(callbackCoroutines[i]);
+                }
                 audioSource[i].enabled = true;
                 sourceIndex = i;
 

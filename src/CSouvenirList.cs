@@ -294,6 +294,7 @@ public class CSouvenirList : MonoBehaviour, IPermanentData
         }
 
         CalculateLastSouvenirIndex();
+        CalculateSouvenirCount();
     }
 
     public void InitData()

@@ -134,7 +134,7 @@ public class CTutorial : MonoBehaviour, IPermanentData {
 		for (int i = 0; i < tutorialGroups.Length; i++) {
 			if (!tutorialDict.ContainsKey(tutorialGroups[i])) {
 				int firstProgress = DTutorialMaster.GetFirstProgressOnGroup(tutorialGroups[i]);
-				CTutorialProgress newTutorial = new CTutorialProgress(firstProgress);
+				CTutorialProgress newTutorial = new CTutorialProgress(tutorialGroups[i]);
 				tutorialDict.Add(tutorialGroups[i], newTutorial);
 			}
 

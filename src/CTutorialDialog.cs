@@ -149,7 +149,7 @@ public class CTutorialDialog : MonoBehaviour
 
     private void OnApplicationPause(bool pause)
     {
-        if (pause)
+        if (pause && this.dialogTextCoroutine != null && !this.hasCompleted)
         {
             StartDialogTextCoroutine();
         }

@@ -162,6 +162,8 @@ public class CUIBonusBaloon : MonoBehaviour
 
     public void LocalizeBaloonText()
     {
+        if (_currentBaloonData == null) return;
+
         _baloonTitle.text = CLocalization.instance.GetStringWithID(_currentBaloonData._baloonTitleLocalizationId);
 
         if(_noBonusLabel.gameObject.activeInHierarchy)
@@ -177,7 +179,7 @@ public class CUIBonusBaloon : MonoBehaviour
             return;
         }
 
-        if (!_isShown) return;
+        if (!_isShown || _currentBaloonData == null) return;
 
         List<string> bonusTypes = _bonusNotificationDict[bonusNotificationType];
         int currentBonusRectCount = _currentBaloonData._baloonBonusTypes.Length;

@@ -207,6 +207,7 @@ public class CUIBonusNotificationElement : MonoBehaviour {
 
 	public void SetDisabled() {
 		StopActiveAnimation();
+		isRefreshing = false;
 		gameObject.SetActive(false);
 	}
 

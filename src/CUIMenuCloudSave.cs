@@ -178,6 +178,7 @@ public class CUIMenuCloudSave : MonoBehaviour
             CSound.instance.PlaySfx("Button-Click");
             CPlayfabManager.instance.LoadPlayerReadOnlyData(string.Empty);
             UpdateStatusText(CLOUD_LOADING, true);
+            SetButtonEnabled(false);
         }
     }
 

@@ -497,6 +497,7 @@ public class CUIMenuRedeem : MonoBehaviour
                 if (touch.phase == TouchPhase.Began)
                 {
                     ShowRewards(messageIndex + 1);
+                    break;
                 }
             }
         }

@@ -199,7 +199,10 @@ public class CUIMenuSpin : MonoBehaviour {
             if (resetTimerValue <= 0)
             {
                 yield return wfs;
-                InitializePopup();
+                if (!isSpinning)
+                {
+                    InitializePopup();
+                }
             }
             else
             {
@@ -277,7 +280,7 @@ public class CUIMenuSpin : MonoBehaviour {
         if (isFree || buttonStatus)
         {
             buttonImage.color = CConst.instance.whiteDisabled;
-            buttonGemImage.color = CConst.instance.whiteEnabled;
+            buttonGemImage.color = CConst.instance.whiteDisabled;
         }
     }
 
@@ -414,7 +417,10 @@ public class CUIMenuSpin : MonoBehaviour {
             if (freeTimerValue <= 0)
             {
                 yield return wfs;
-                InitializePopup();
+                if (!isSpinning)
+                {
+                    InitializePopup();
+                }
             }
             else
             {

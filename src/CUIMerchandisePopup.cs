@@ -460,17 +460,17 @@ public class CUIMerchandisePopup : MonoBehaviour
 			
 			else
 			{
+				if(!merchandiseCrafted)
+				{
+					return;
+				}
+				
 				CAnalytics.instance.SendCustomEvent("Recraft Merchandise", 
 				                                    new Dictionary<string, object>
 				                                    {
 					{"merchandiseSkip", merchandiseId},
 					{"price", tempRecraftGemCost}
 				});
-				
-				if(!merchandiseCrafted)
-				{
-					return;
-				}
 				
 				CMerchandise.instance.AddExcludeMerchandise(merchandiseId);
 				CMerchandise.instance.RemoveMerchandise(merchandiseId);

@@ -52,6 +52,7 @@ public class CUIPropElement : MonoBehaviour
             }
             else
             {
+                iconRectTransform.anchoredPosition = unlockPosition;
                 levelText.enabled = false;
             }
         }

@@ -277,7 +277,7 @@ public class CUIShop : MonoBehaviour
     {
         if ((promoIndex != -1 && scrollToPromoCount < 1) || CTutorial.instance.GetCurrentGroup() == 170)
         {
-            isScrollingToPromoItem = true;
+            isScrollingToPromoItem = promoIndex != -1;
 
             if (scrollAnimCoroutine != null)
                 StopCoroutine(scrollAnimCoroutine);

@@ -456,6 +456,8 @@ public class CViewerList : MonoBehaviour, IPermanentData
 			viewerDisplay[index].SetActive(false);
 		}
 		CalculateLastViewerIndex();
+		CalculateVIewerTypeCount();
+		CalculateViewerCount();
 	}
     #region PERMANENT DATA HANDLING
 

@@ -35,6 +35,11 @@ public class DMTBLevelSequence
 		}
 	}
 
+	public static void UnloadData()
+	{
+		levelSequenceTable.Clear();
+	}
+
 	public static CMTBLevelSequenceValue GetLevelSequenceByOrder(int order)
 	{
 		CMTBLevelSequenceValue value = null;

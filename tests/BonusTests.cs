@@ -36,6 +36,9 @@ public class BonusTests
 		h.Do("call CUIBonusBaloon.ShowBonusBaloon tap \"\"");
 		Assert.Equal("x2", CUIBonusBaloon.instance._bonusRects[0]._bonusText.text);
 		Assert.True(CUIBonusBaloon.instance._bonusRects[0].IsBonusTicking);
+		h.Do("call CUIBonusBaloon.ShowBonusBaloon gem \"\"");
+		h.Do("call CUIBonusBaloon.LocalizeBaloonText");
+		h.Do("call CUIBonusBaloon.UpdateBonusBaloonWithType bn-tap-up");
 
 		h = Restart(h);
 		Assert.Equal(rate + 1d, CGame.instance.GetTapBonusRate(), 6);
@@ -167,6 +170,14 @@ public class BonusTests
 		h.Do("wait 1");
 		Assert.False(CJobOffer.instance.uiJobOfferPopupScript.gameObject.activeSelf);
 		Assert.Equal(string.Empty, CJobOffer.instance.offerId);
+
+		// a save from before a data update: same number of offers, one id no longer in the data
+		CJobOffer.instance.offerCounterDict.Remove("Offer02");
+		CJobOffer.instance.offerCounterDict.Add("OfferGone", new CJobOfferCounter());
+		h = Restart(h);
+		CJobOffer.instance.offerId = "Offer02";
+		h.Do("call CJobOffer.ShowOfferPopup");
+		Assert.Equal(1, CJobOffer.instance.GetOfferCounter("Offer02"));
 	}
 
 	[Fact]

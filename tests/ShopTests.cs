@@ -188,6 +188,23 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void PaidSpinGivesItsRewardWhenTheCostResetsMidSpin()
+	{
+		string dir = TestGame.NewDataFolder();
+		WriteWheelSpin(dir, DateTime.UtcNow, 0, 2, DateTime.UtcNow.AddSeconds(3 - 86400).ToBinary());
+		Host host = TestGame.StartPastTutorial(dir);
+		CGame.instance.UpdateGemValue(10);
+		host.Do("call CUIFreeSpin.FreeSpinClicked");
+		host.Wait(1f);
+		Assert.Contains("buttonText = \"SPIN 5\"", host.Do("show CUIMenuSpin"));
+		UnityEngine.Random.InitState(3);
+		host.Do("call CUIMenuSpin.SpinButtonClicked");
+		host.Wait(11f);
+		Assert.Contains("infoImage: Spin02", host.Do("show CUIMenuSpin"));
+		Assert.Equal(10, CGame.instance.gem);
+	}
+
+	[Fact]
 	public void ClockSetBackIsCaughtByShopAndSpin()
 	{
 		string dir = TestGame.NewDataFolder();
@@ -202,15 +219,15 @@ public class ShopTests
 		Assert.False(CWheelSpin.instance.AnyFreeSpin());
 	}
 
-	static void WriteWheelSpin(string dir, DateTime lastFreeSpin, int quota)
+	static void WriteWheelSpin(string dir, DateTime lastFreeSpin, int quota, int costAddition = 0, long lastReset = 0)
 	{
 		using (BinaryWriter w = new BinaryWriter(File.Create(Path.Combine(dir, "WheelSpin.dat"))))
 		{
 			w.Write(lastFreeSpin.ToBinary());
 			w.Write(quota);
 			w.Write(0);
-			w.Write(0);
-			w.Write(DateTime.MinValue.ToBinary());
+			w.Write(costAddition);
+			w.Write(lastReset == 0 ? DateTime.MinValue.ToBinary() : lastReset);
 			w.Write(DateTime.MinValue.ToBinary());
 		}
 	}

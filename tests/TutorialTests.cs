@@ -53,6 +53,9 @@ public class TutorialTests
 
 		h.Do("touch 360 640");
 		h.Wait(0.5f);
+		h.Do("pause");
+		h.Do("resume");
+		h.Wait(0.5f);
 		Assert.Equal(0d, CGame.instance.lovePoint);
 		Assert.Contains("earn <color=#FF0000>Love Points</color>.<color=#FFFFFF></color>", h.Do("show CTutorialDialog"));
 		Assert.Equal(1002, T.GetCurrentProgress());
