@@ -334,7 +334,7 @@ public class CJobOffer : MonoBehaviour, IPermanentData
         try
         {
             // Open the file for Writing
-            FileStream fileStream = File.Create(savePath);
+            using FileStream fileStream = File.Create(savePath);
 
             // Save Game data to the file
             CJobOfferDataHandler jobOfferDataHandler = new CJobOfferDataHandler();
@@ -372,7 +372,7 @@ public class CJobOffer : MonoBehaviour, IPermanentData
             }
 
             // Load a DataHandler
-            FileStream fileStream = File.Open(filePath, FileMode.Open);
+            using FileStream fileStream = File.Open(filePath, FileMode.Open);
 
             CJobOfferDataHandler jobOfferDataHandler = CJobOfferDataHandler.Read(fileStream);
             
@@ -395,6 +395,7 @@ public class CJobOffer : MonoBehaviour, IPermanentData
         catch(System.Exception)
         {
             InitData();
+            isPermanentDataLoaded = true;
             SaveData();
         }
 

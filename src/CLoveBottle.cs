@@ -382,7 +382,7 @@ public class CLoveBottle : MonoBehaviour, IPermanentData
 			{
 				System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf =
 					new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-				System.IO.FileStream file =
+				using System.IO.FileStream file =
 					System.IO.File.Create(savePath);
 					
 				CLoveBottleDataHandler data = new CLoveBottleDataHandler();
@@ -418,7 +418,7 @@ public class CLoveBottle : MonoBehaviour, IPermanentData
 				
 			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf =
 				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-			System.IO.FileStream file =
+			using System.IO.FileStream file =
 				System.IO.File.Open(path, System.IO.FileMode.Open);
 				
 			CLoveBottleDataHandler data = (CLoveBottleDataHandler)bf.Deserialize(file);
@@ -431,6 +431,7 @@ public class CLoveBottle : MonoBehaviour, IPermanentData
 		{
 			// Load data failed
 			InitData();
+			isPermanentDataLoaded = true;
 			SaveData();
 		}
 		

@@ -225,7 +225,7 @@ public class CMerchandise : MonoBehaviour, IPermanentData
 			{
 				System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf =
 					new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-				System.IO.FileStream file =
+				using System.IO.FileStream file =
 					System.IO.File.Create(savePath);
 					
 				CMerchandiseDataHandler data = new CMerchandiseDataHandler();
@@ -260,7 +260,7 @@ public class CMerchandise : MonoBehaviour, IPermanentData
 				
 			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf =
 				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-			System.IO.FileStream file =
+			using System.IO.FileStream file =
 				System.IO.File.Open(path, System.IO.FileMode.Open);
 				
 			CMerchandiseDataHandler data = (CMerchandiseDataHandler)bf.Deserialize(file);
@@ -273,6 +273,7 @@ public class CMerchandise : MonoBehaviour, IPermanentData
 		{
 			// Load data failed
 			InitData();
+			isPermanentDataLoaded = true;
 			SaveData();
 		}
 		

@@ -121,7 +121,7 @@ public class CMiniGame : MonoBehaviour, IPermanentData
 				throw new System.Exception();
 			}
 
-			FileStream file = File.Open(destination, FileMode.Open);
+			using FileStream file = File.Open(destination, FileMode.Open);
 			CMiniGameDataHandler data = ReadDataHandler(file);
 			file.Close();
 
@@ -131,6 +131,7 @@ public class CMiniGame : MonoBehaviour, IPermanentData
 		catch
 		{
 			InitData();
+			_isPermanentDataLoaded = true;
 			SaveData();
 		}
 
@@ -153,7 +154,7 @@ public class CMiniGame : MonoBehaviour, IPermanentData
 
 			try
 			{
-				FileStream file = File.Create(des);
+				using FileStream file = File.Create(des);
 				CMiniGameDataHandler data = new CMiniGameDataHandler();
 				data.SavedPoints = _savedData;
 				data.NotifTick = _notifTick;

@@ -324,7 +324,7 @@ public class CSouvenirList : MonoBehaviour, IPermanentData
             try
             {
                 BinaryFormatter formatter = new BinaryFormatter();
-                FileStream stream = File.Create(savePath);
+                using FileStream stream = File.Create(savePath);
 
                 CSouvenirListDataHandler data = new CSouvenirListDataHandler();
                 data.souvenirList = souvenirList;
@@ -360,7 +360,7 @@ public class CSouvenirList : MonoBehaviour, IPermanentData
 
             BinaryFormatter formatter = new BinaryFormatter();
             formatter.Binder = new SouvenirDataBinder();
-            FileStream stream = File.Open(path, FileMode.Open);
+            using FileStream stream = File.Open(path, FileMode.Open);
 
             CSouvenirListDataHandler data = (CSouvenirListDataHandler)formatter.Deserialize(stream);
             stream.Close();
@@ -375,6 +375,7 @@ public class CSouvenirList : MonoBehaviour, IPermanentData
         catch
         {
             InitData();
+            isPermanentDataLoaded = true;
             SaveData();
         }
 

@@ -927,7 +927,7 @@ public class CTutorial : MonoBehaviour, IPermanentData {
 			}
 
 			BinaryFormatter bf = new BinaryFormatter();
-			FileStream file = File.Open(path, FileMode.Open);
+			using FileStream file = File.Open(path, FileMode.Open);
 
 			CTutorialDataHandler dataHandler = (CTutorialDataHandler) bf.Deserialize(file);
 			file.Close();
@@ -951,6 +951,7 @@ public class CTutorial : MonoBehaviour, IPermanentData {
 			}
 		} catch {
 			InitData();
+			isPermanentDataLoaded = true;
 			SaveData();
 		}
 		isPermanentDataLoaded = true;
@@ -972,7 +973,7 @@ public class CTutorial : MonoBehaviour, IPermanentData {
 
 		try {
 			BinaryFormatter bf = new BinaryFormatter();
-			FileStream file = File.Create(newPath);
+			using FileStream file = File.Create(newPath);
 
 			CTutorialDataHandler dataHandler = new CTutorialDataHandler();
 			dataHandler.tutorialDict = tutorialDict;

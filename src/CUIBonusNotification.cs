@@ -257,7 +257,7 @@ public class CUIBonusNotification : MonoBehaviour, IPermanentData {
 
 			try {
 				BinaryFormatter bf = new BinaryFormatter();
-				FileStream file = File.Create(path);
+				using FileStream file = File.Create(path);
 
 				CUIBonusNotificationDataHandler data = new CUIBonusNotificationDataHandler();
 				data.bonusNotificationList = bonusNotificationList.Where(b => !b.isSuperstarEffect).ToList();
@@ -282,7 +282,7 @@ public class CUIBonusNotification : MonoBehaviour, IPermanentData {
 		try {
 			if (File.Exists(path)) {
 				BinaryFormatter bf = new BinaryFormatter();
-				FileStream file = File.Open(path, FileMode.Open);
+				using FileStream file = File.Open(path, FileMode.Open);
 
 				CUIBonusNotificationDataHandler data = (CUIBonusNotificationDataHandler)(bf.Deserialize(file));
 				file.Close();
@@ -293,6 +293,7 @@ public class CUIBonusNotification : MonoBehaviour, IPermanentData {
 			}
 		} catch {
 			InitData();
+			isPermanentDataLoaded = true;
 			SaveData();
 		}
 

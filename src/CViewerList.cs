@@ -491,7 +491,7 @@ public class CViewerList : MonoBehaviour, IPermanentData
 
 		try {
 			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-			FileStream file = File.Create(destinationPath);
+			using FileStream file = File.Create(destinationPath);
 			CViewerListDataHandler data = new CViewerListDataHandler();
 			data.viewerList = viewerList;
 			data.viewerHypeMeterList = viewerHypeMeterList;
@@ -519,7 +519,7 @@ public class CViewerList : MonoBehaviour, IPermanentData
 				throw new System.Exception();
 
 			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-			FileStream file = File.Open(path, FileMode.Open);
+			using FileStream file = File.Open(path, FileMode.Open);
 			CViewerListDataHandler data = (CViewerListDataHandler)bf.Deserialize(file);
 			file.Close();
 
@@ -539,6 +539,7 @@ public class CViewerList : MonoBehaviour, IPermanentData
 		catch
 		{
 			InitData();
+			isPermanentDataLoaded = true;
 			SaveData();
 		}
 

@@ -394,7 +394,7 @@ public class CWheelSpin : MonoBehaviour, IPermanentData
 
             try
             {
-                FileStream stream = File.Create(modeFilePath);
+                using FileStream stream = File.Create(modeFilePath);
                 CWheelSpinDataHandler data = new CWheelSpinDataHandler();
                 data.lastFreeSpinDate = lastFreeSpinDate;
                 data.freeSpinQuota = freeSpinQuota;
@@ -440,7 +440,7 @@ public class CWheelSpin : MonoBehaviour, IPermanentData
                 throw new Exception();
             }
 
-            FileStream stream = File.Open(path, FileMode.Open);
+            using FileStream stream = File.Open(path, FileMode.Open);
             BinaryReader reader = new BinaryReader(stream);
             CWheelSpinDataHandler data = new CWheelSpinDataHandler();
             data.lastFreeSpinDate = DateTime.FromBinary(reader.ReadInt64());
@@ -466,6 +466,7 @@ public class CWheelSpin : MonoBehaviour, IPermanentData
         catch
         {
             InitData();
+            isPermanentDataLoaded = true;
             SaveData();
         }
 
