@@ -226,7 +226,7 @@ public class CMerchandise : MonoBehaviour, IPermanentData
 			{
 				System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf =
 					new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-				System.IO.FileStream file =
+				using System.IO.FileStream file =
 					System.IO.File.Create(savePath);
 					
 				CMerchandiseDataHandler data = new CMerchandiseDataHandler();
@@ -261,7 +261,7 @@ public class CMerchandise : MonoBehaviour, IPermanentData
 				
 			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf =
 				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-			System.IO.FileStream file =
+			using System.IO.FileStream file =
 				System.IO.File.Open(path, System.IO.FileMode.Open);
 				
 			CMerchandiseDataHandler data = (CMerchandiseDataHandler)bf.Deserialize(file);
@@ -274,6 +274,7 @@ public class CMerchandise : MonoBehaviour, IPermanentData
 		{
 			// Load data failed
 			InitData();
+			isPermanentDataLoaded = true;
 			SaveData();
 		}
 		
