@@ -97,7 +97,7 @@ public class CAchievement : MonoBehaviour, IPermanentData
 			try
 			{
 				BinaryFormatter formatter = new BinaryFormatter();
-				FileStream stream = File.Create(savePath);
+				using FileStream stream = File.Create(savePath);
 				CAchievementDataHandler data = new CAchievementDataHandler();
 				data.achievementList = achievementList;
 				formatter.Serialize(stream, data);
@@ -131,7 +131,7 @@ public class CAchievement : MonoBehaviour, IPermanentData
 			}
 
 			BinaryFormatter formatter = new BinaryFormatter();
-			FileStream stream = File.Open(path, FileMode.Open);
+			using FileStream stream = File.Open(path, FileMode.Open);
 			CAchievementDataHandler data = (CAchievementDataHandler)formatter.Deserialize(stream);
 			stream.Close();
 
@@ -143,6 +143,7 @@ public class CAchievement : MonoBehaviour, IPermanentData
 		catch
 		{
 			InitData();
+			isPermanentDataLoaded = true;
 			SaveData();
 		}
 

@@ -309,7 +309,7 @@ public class CBonus : MonoBehaviour, IPermanentData {
 				data.temporaryBonusList = temporaryBonusList;
 				data.timedBonusList = timedBonusList;
 				data.pendingBonusList = pendingBonusList;
-				FileStream file = File.Create(fileExist ? tmpPath : fullPath);
+				using FileStream file = File.Create(fileExist ? tmpPath : fullPath);
 				new BinaryFormatter().Serialize(file, data);
 				file.Close();
 				if (fileExist) {
@@ -324,7 +324,7 @@ public class CBonus : MonoBehaviour, IPermanentData {
 		string fullPath = CConst.internalPath + "/" + filename;
 		try {
 			if (!File.Exists(fullPath)) throw new Exception();
-			FileStream file = File.Open(fullPath, FileMode.Open);
+			using FileStream file = File.Open(fullPath, FileMode.Open);
 			CBonusDataHandler data = (CBonusDataHandler)new BinaryFormatter().Deserialize(file);
 			file.Close();
 			perkBonusList = data.perkBonusList;
@@ -337,6 +337,7 @@ public class CBonus : MonoBehaviour, IPermanentData {
 			InitKeys();
 		} catch {
 			InitData();
+			isPermanentDataLoaded = true;
 			SaveData();
 		}
 		isPermanentDataLoaded = true;

@@ -314,6 +314,7 @@ public class CChat : MonoBehaviour, IPermanentData {
 			this.chatHistoryInt = data.chatHistoryInt;
 		}catch{
 			InitData();
+			isPermanentDataLoaded = true;
 			SaveData();
 		}
 		isPermanentDataLoaded = true;

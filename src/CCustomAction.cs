@@ -178,6 +178,7 @@ public class CCustomAction : MonoBehaviour, IPermanentData {
 			}
 		} catch {
 			InitData();
+			isPermanentDataLoaded = true;
 			SaveData();
 		}
 		isPermanentDataLoaded = true;

@@ -297,7 +297,7 @@ public class CGame : MonoBehaviour, IPermanentData
 		try
 		{
 			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-			FileStream file = File.Create(hadOldFile ? tmpPath : path);
+			using FileStream file = File.Create(hadOldFile ? tmpPath : path);
 			CGameDataHandler data = new CGameDataHandler();
 			data.lovePoint = lovePoint;
 			data.gem = gem;
@@ -323,7 +323,7 @@ public class CGame : MonoBehaviour, IPermanentData
 				throw new Exception();
 
 			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-			FileStream file = File.Open(path, FileMode.Open);
+			using FileStream file = File.Open(path, FileMode.Open);
 			CGameDataHandler data = (CGameDataHandler)bf.Deserialize(file);
 			file.Close();
 

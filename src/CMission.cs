@@ -133,7 +133,7 @@ public class CMission : MonoBehaviour, IPermanentData
 			try
 			{
 				BinaryFormatter formatter = new BinaryFormatter();
-				FileStream stream = File.Create(savePath);
+				using FileStream stream = File.Create(savePath);
 				CMissionDataHandler data = new CMissionDataHandler();
 				data.activeMission = activeMission;
 				formatter.Serialize(stream, data);
@@ -166,7 +166,7 @@ public class CMission : MonoBehaviour, IPermanentData
 			}
 
 			BinaryFormatter formatter = new BinaryFormatter();
-			FileStream stream = File.Open(path, FileMode.Open);
+			using FileStream stream = File.Open(path, FileMode.Open);
 			CMissionDataHandler data = (CMissionDataHandler)formatter.Deserialize(stream);
 			stream.Close();
 
@@ -175,6 +175,7 @@ public class CMission : MonoBehaviour, IPermanentData
 		catch
 		{
 			InitData();
+			isPermanentDataLoaded = true;
 			SaveData();
 		}
 

@@ -98,7 +98,7 @@ public class CPlayer : MonoBehaviour, IPermanentData
 		try
 		{
 			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-			FileStream file = File.Create(hadOldFile ? tmpPath : path);
+			using FileStream file = File.Create(hadOldFile ? tmpPath : path);
 			CPlayerDataHandler data = new CPlayerDataHandler();
 			data.level = level;
 			bf.Serialize(file, data);
@@ -121,7 +121,7 @@ public class CPlayer : MonoBehaviour, IPermanentData
 				throw new Exception();
 
 			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-			FileStream file = File.Open(path, FileMode.Open);
+			using FileStream file = File.Open(path, FileMode.Open);
 			CPlayerDataHandler data = (CPlayerDataHandler)bf.Deserialize(file);
 			file.Close();
 

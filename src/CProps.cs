@@ -82,7 +82,7 @@ public class CProps : MonoBehaviour, IPermanentData
 		try
 		{
 			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-			FileStream file = File.Create(hadOldFile ? tmpPath : path);
+			using FileStream file = File.Create(hadOldFile ? tmpPath : path);
 			CPropsDataHandler data = new CPropsDataHandler();
 			data.activeProps = activeProps;
 			bf.Serialize(file, data);
@@ -105,7 +105,7 @@ public class CProps : MonoBehaviour, IPermanentData
 				throw new Exception();
 
 			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-			FileStream file = File.Open(path, FileMode.Open);
+			using FileStream file = File.Open(path, FileMode.Open);
 			CPropsDataHandler data = (CPropsDataHandler)bf.Deserialize(file);
 			file.Close();
 

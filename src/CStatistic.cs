@@ -73,7 +73,7 @@ public class CStatistic : MonoBehaviour, IPermanentData
 			try
 			{
 				BinaryFormatter formatter = new BinaryFormatter();
-				FileStream stream = File.Create(savePath);
+				using FileStream stream = File.Create(savePath);
 				CStatisticDataHandler data = new CStatisticDataHandler();
 				data.statisticData = statisticData;
 				formatter.Serialize(stream, data);
@@ -107,7 +107,7 @@ public class CStatistic : MonoBehaviour, IPermanentData
 			}
 
 			BinaryFormatter formatter = new BinaryFormatter();
-			FileStream stream = File.Open(path, FileMode.Open);
+			using FileStream stream = File.Open(path, FileMode.Open);
 			CStatisticDataHandler data = (CStatisticDataHandler)formatter.Deserialize(stream);
 			stream.Close();
 
@@ -119,6 +119,7 @@ public class CStatistic : MonoBehaviour, IPermanentData
 		catch
 		{
 			InitData();
+			isPermanentDataLoaded = true;
 			SaveData();
 		}
 

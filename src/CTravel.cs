@@ -107,7 +107,7 @@ public class CTravel : MonoBehaviour, IPermanentData
 			{
 				System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf =
 					new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-				System.IO.FileStream file = System.IO.File.Create(savePath);
+				using System.IO.FileStream file = System.IO.File.Create(savePath);
 
 				CTravelDataHandler data = new CTravelDataHandler();
 				data.travelCount = travelCount;
@@ -141,7 +141,7 @@ public class CTravel : MonoBehaviour, IPermanentData
 
 			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf =
 				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-			System.IO.FileStream file = System.IO.File.Open(path, System.IO.FileMode.Open);
+			using System.IO.FileStream file = System.IO.File.Open(path, System.IO.FileMode.Open);
 
 			CTravelDataHandler data = (CTravelDataHandler)bf.Deserialize(file);
 			file.Close();
