@@ -23,14 +23,14 @@ public class CAchievementValue
         this.amounts = new double[5];
         for (int i = 3; i < 8; i++)
         {
-            this.amounts[i - 3] = System.Convert.ToDouble(data[i]);
+            this.amounts[i - 3] = System.Convert.ToDouble(data[i], System.Globalization.CultureInfo.InvariantCulture);
         }
         this.rewards = new double[5];
         for (int i = 8; i < 13; i++)
         {
-            this.rewards[i - 8] = System.Convert.ToDouble(data[i]);
+            this.rewards[i - 8] = System.Convert.ToDouble(data[i], System.Globalization.CultureInfo.InvariantCulture);
         }
-        this.defaultValue = System.Convert.ToDouble(data[13]);
+        this.defaultValue = System.Convert.ToDouble(data[13], System.Globalization.CultureInfo.InvariantCulture);
         this.needFormating = System.Convert.ToBoolean(data[14]);
         this.isProgressive = System.Convert.ToBoolean(data[15]);
         this.isReset = System.Convert.ToBoolean(data[16]);

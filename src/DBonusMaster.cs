@@ -12,8 +12,8 @@ public class CBonusMasterValue
     {
         this.prefix = data[1];
         this.postfix = data[2];
-        this.addition = System.Convert.ToDouble(data[3]);
-        this.multiplier = System.Convert.ToDouble(data[4]);
+        this.addition = System.Convert.ToDouble(data[3], System.Globalization.CultureInfo.InvariantCulture);
+        this.multiplier = System.Convert.ToDouble(data[4], System.Globalization.CultureInfo.InvariantCulture);
         this.isPauseWhenPopup = System.Convert.ToBoolean(data[5]);
     }
 }

@@ -30,9 +30,9 @@ public class CChatValue
         this.minDuration = System.Convert.ToInt32(data[4]);
         this.maxDuration = System.Convert.ToInt32(data[5]);
         this.durationRounding = System.Convert.ToInt32(data[6]);
-        this.minEffect = System.Convert.ToDouble(data[7]);
-        this.maxEffect = System.Convert.ToDouble(data[8]);
-        this.effectRounding = System.Convert.ToDouble(data[9]);
+        this.minEffect = System.Convert.ToDouble(data[7], System.Globalization.CultureInfo.InvariantCulture);
+        this.maxEffect = System.Convert.ToDouble(data[8], System.Globalization.CultureInfo.InvariantCulture);
+        this.effectRounding = System.Convert.ToDouble(data[9], System.Globalization.CultureInfo.InvariantCulture);
         this.displayMult = System.Convert.ToInt32(data[10]);
         this.iconKey = data[11];
         this.txt1 = System.Convert.ToInt32(data[12]);

@@ -8,7 +8,7 @@ public class CMTBSequenceValue
 	public CMTBSequenceValue(string[] data)
 	{
 		this.sequences = data[1];
-		this.duration = System.Convert.ToSingle(data[2]);
+		this.duration = System.Convert.ToSingle(data[2], System.Globalization.CultureInfo.InvariantCulture);
 	}
 }
 

@@ -19,8 +19,8 @@ public class CMerchandiseValue
 
 	public CMerchandiseValue(string[] data)
 	{
-		this.currValue = System.Convert.ToDouble(data[2]);
-		this.price = System.Convert.ToDouble(data[3]);
+		this.currValue = System.Convert.ToDouble(data[2], System.Globalization.CultureInfo.InvariantCulture);
+		this.price = System.Convert.ToDouble(data[3], System.Globalization.CultureInfo.InvariantCulture);
 	}
 }
 

@@ -16,7 +16,7 @@ public class CMerchandiseRevealValue
 
 	public CMerchandiseRevealValue(string[] data)
 	{
-		this.price = System.Convert.ToDouble(data[1]);
+		this.price = System.Convert.ToDouble(data[1], System.Globalization.CultureInfo.InvariantCulture);
 	}
 }
 

@@ -22,8 +22,8 @@ public class CPlayerValue
 
 	public CPlayerValue(string[] data)
 	{
-		this.price = System.Convert.ToDouble(data[1]);
-		this.tapValue = System.Convert.ToDouble(data[2]);
+		this.price = System.Convert.ToDouble(data[1], System.Globalization.CultureInfo.InvariantCulture);
+		this.tapValue = System.Convert.ToDouble(data[2], System.Globalization.CultureInfo.InvariantCulture);
 	}
 }
 

@@ -28,7 +28,7 @@ public class CSpinRewardValue
     {
         this.text1 = System.Convert.ToInt32(data[1]);
         this.text2 = System.Convert.ToInt32(data[2]);
-        this.amount = System.Convert.ToDouble(data[3]);
+        this.amount = System.Convert.ToDouble(data[3], System.Globalization.CultureInfo.InvariantCulture);
         this.bonusJSON = data[4];
     }
 

@@ -12,7 +12,7 @@ public class CTutorialDialogValue
 		this.dialog = System.Convert.ToInt32(data[1]);
 		this.keyword = System.Convert.ToInt32(data[2]);
 		this.showType = System.Convert.ToInt32(data[3]);
-		this.posY = System.Convert.ToSingle(data[4]);
+		this.posY = System.Convert.ToSingle(data[4], System.Globalization.CultureInfo.InvariantCulture);
 	}
 }
 

@@ -12,8 +12,8 @@ public class CTutorialGuidingValue
 	{
 		this.repoName = data[1];
 		this.arrowDir = System.Convert.ToInt32(data[2]);
-		this.distance = System.Convert.ToSingle(data[3]);
-		this.animTransition = System.Convert.ToSingle(data[4]);
+		this.distance = System.Convert.ToSingle(data[3], System.Globalization.CultureInfo.InvariantCulture);
+		this.animTransition = System.Convert.ToSingle(data[4], System.Globalization.CultureInfo.InvariantCulture);
 	}
 }
 

@@ -24,10 +24,10 @@ public class CTutorialMasterValue
 		this.guideId = System.Convert.ToInt32(data[5]);
 		this.continueMethod = System.Convert.ToInt32(data[6]);
 		this.conditionType = data[7];
-		this.conditionValue = System.Convert.ToDouble(data[8]);
+		this.conditionValue = System.Convert.ToDouble(data[8], System.Globalization.CultureInfo.InvariantCulture);
 		this.nextTutorialId = System.Convert.ToInt32(data[9]);
 		this.branchNextTutorialId = System.Convert.ToInt32(data[10]);
-		this.blockingOpacity = System.Convert.ToSingle(data[11]);
+		this.blockingOpacity = System.Convert.ToSingle(data[11], System.Globalization.CultureInfo.InvariantCulture);
 	}
 }
 

@@ -10,8 +10,8 @@ public class CTutorialObjectValue
 	public CTutorialObjectValue(string[] data)
 	{
 		this.repoName = data[1];
-		this.posX = System.Convert.ToSingle(data[2]);
-		this.posY = System.Convert.ToSingle(data[3]);
+		this.posX = System.Convert.ToSingle(data[2], System.Globalization.CultureInfo.InvariantCulture);
+		this.posY = System.Convert.ToSingle(data[3], System.Globalization.CultureInfo.InvariantCulture);
 	}
 }
 

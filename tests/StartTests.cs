@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -78,5 +79,21 @@ public class StartTests
 			Assert.Equal(expected, CLocalization.instance.activeLanguage);
 		}
 		finally { Environment.SetEnvironmentVariable("GAME_SYSTEM_LANGUAGE", null); }
+	}
+
+	[Fact]
+	public void CommaDecimalDeviceReadsTheDataDecimalsRight()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("id-ID");
+		try
+		{
+			Host h = TestGame.StartInGameplay();
+			CMerchandise.instance.AddNewMerchandise("Bunbu Pin");
+			h.Wait(0.1f);
+			Assert.Contains("descText = \"Viewer income +5%\"", h.Do("show CUIMerchandiseElement"));
+			Assert.Equal(0.6f, DTutorialMaster.tutorialMasterTable[1002].blockingOpacity);
+		}
+		finally { CultureInfo.CurrentCulture = culture; }
 	}
 }
