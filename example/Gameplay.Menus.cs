@@ -7,13 +7,6 @@ public static partial class Scenes
 	static readonly string[] menuAchievementKeys = { "Ach02", "Ach05", "Ach06", "Ach08", "Ach09", "Ach10", "Ach14", "Ach16" };
 	static readonly string[] menuStatisticKeys = { "stat001", "stat016", "stat019", "stat020", "stat022", "stat025", "stat026", "stat027", "stat033" };
 
-	static T MenuChild<T>(Component parent, string name) where T : Component
-	{
-		GameObject g = new GameObject(name);
-		g.transform.SetParent(parent.transform, false);
-		return g.AddComponent<T>();
-	}
-
 	static partial void AddMenus()
 	{
 		SceneBuilder.Add<CMission>();
@@ -30,7 +23,7 @@ public static partial class Scenes
 		achievement.elements = new CUIAchievementElement[menuAchievementKeys.Length];
 		for (int i = 0; i < menuAchievementKeys.Length; i++)
 		{
-			achievement.elements[i] = MenuChild<CUIAchievementElement>(achievement, menuAchievementKeys[i]);
+			achievement.elements[i] = Child<CUIAchievementElement>(achievement, menuAchievementKeys[i]);
 			achievement.elements[i].achievementKey = menuAchievementKeys[i];
 			achievement.elements[i].starImages = new Image[5];
 		}
@@ -38,12 +31,12 @@ public static partial class Scenes
 		statistic.statisticElements = new CUIStatisticElement[menuStatisticKeys.Length];
 		for (int i = 0; i < menuStatisticKeys.Length; i++)
 		{
-			statistic.statisticElements[i] = MenuChild<CUIStatisticElement>(statistic, menuStatisticKeys[i]);
+			statistic.statisticElements[i] = Child<CUIStatisticElement>(statistic, menuStatisticKeys[i]);
 			statistic.statisticElements[i].statisticKey = menuStatisticKeys[i];
 		}
 		SceneBuilder.Add<CUIMenuSetting>();
 		CUIMenuLanguage language = SceneBuilder.Add<CUIMenuLanguage>();
-		language.checkBoxes = new[] { MenuChild<CUILanguageCheckbox>(language, "en"), MenuChild<CUILanguageCheckbox>(language, "id") };
+		language.checkBoxes = new[] { Child<CUILanguageCheckbox>(language, "en"), Child<CUILanguageCheckbox>(language, "id") };
 		language.checkBoxes[0].languageValue = "en";
 		language.checkBoxes[1].languageValue = "id";
 		SceneBuilder.Add<CUIMenuHelpPopup>();

@@ -12,13 +12,6 @@ public static partial class Scenes
 	const int shopElementCount = 8;
 	const float spinPegRadius = 250f;
 
-	static T ShopChild<T>(Component parent, string name) where T : Component
-	{
-		GameObject g = new GameObject(name);
-		g.transform.SetParent(parent.transform, false);
-		return g.AddComponent<T>();
-	}
-
 	static partial void AddShop()
 	{
 		SceneBuilder.Add<CShop>();
@@ -32,13 +25,13 @@ public static partial class Scenes
 		shop.shopTabs = new CUITab[shopTabTypes.Length];
 		for (int i = 0; i < shopTabTypes.Length; i++)
 		{
-			shop.shopTabs[i] = ShopChild<CUITab>(shop, shopTabTypes[i]);
+			shop.shopTabs[i] = Child<CUITab>(shop, shopTabTypes[i]);
 			shop.shopTabs[i].type = shopTabTypes[i];
 		}
 		shop.shopElements = new CUIShopElement[shopElementCount];
 		for (int i = 0; i < shopElementCount; i++)
 		{
-			shop.shopElements[i] = ShopChild<CUIShopElement>(shop, "ShopElement" + i);
+			shop.shopElements[i] = Child<CUIShopElement>(shop, "ShopElement" + i);
 		}
 		SceneBuilder.Add<CUIShopConfirmPopup>();
 
@@ -46,30 +39,30 @@ public static partial class Scenes
 		buyGem.buyGemElements = new CBuyGemElement[shopBuyGemKeys.Length];
 		for (int i = 0; i < shopBuyGemKeys.Length; i++)
 		{
-			buyGem.buyGemElements[i] = ShopChild<CBuyGemElement>(buyGem, shopBuyGemKeys[i]);
+			buyGem.buyGemElements[i] = Child<CBuyGemElement>(buyGem, shopBuyGemKeys[i]);
 			buyGem.buyGemElements[i].shopKey = shopBuyGemKeys[i];
 		}
 
 		// The wheel: a Rigidbody2D turning its own transform, with a peg on each of the 8 segment borders;
 		// the arrow (with its collider) sits above the centre, so segment i is under it at wheel z = 45 * i.
 		CUIMenuSpin spin = SceneBuilder.Add<CUIMenuSpin>();
-		spin.spinAreaRigidBody = ShopChild<Rigidbody2D>(spin, "SpinArea");
+		spin.spinAreaRigidBody = Child<Rigidbody2D>(spin, "SpinArea");
 		spin.spinArea = (RectTransform)spin.spinAreaRigidBody.transform;
 		for (int i = 0; i < 8; i++)
 		{
 			float angle = (22.5f + 45f * i) * Mathf.Deg2Rad;
-			ShopChild<CircleCollider2D>(spin.spinArea, "Peg" + i).transform.localPosition = new Vector3(Mathf.Cos(angle), Mathf.Sin(angle), 0f) * spinPegRadius;
+			Child<CircleCollider2D>(spin.spinArea, "Peg" + i).transform.localPosition = new Vector3(Mathf.Cos(angle), Mathf.Sin(angle), 0f) * spinPegRadius;
 		}
-		spin.arrowCollider = ShopChild<PolygonCollider2D>(spin, "Arrow");
+		spin.arrowCollider = Child<PolygonCollider2D>(spin, "Arrow");
 		spin.arrowCollider.enabled = false;
 		spin.arrowCollider.gameObject.AddComponent<CUISpinArrow>();
 		spin.arrowTransform = spin.arrowCollider.transform;
 		spin.arrowTransform.localPosition = new Vector3(0f, spinPegRadius + 30f, 0f);
-		spin.infoText = ShopChild<Text>(spin, "InfoText");
+		spin.infoText = Child<Text>(spin, "InfoText");
 		spin.infoTextScript = spin.infoText.gameObject.AddComponent<CLoadingText>();
 		spin.infoTextScript.loadingText = spin.infoText;
 		spin.infoTextScript.enabled = false;
-		spin.rewardDatas = new SpinRewardData[7 + DShopMaster.GetKeyByTypeAndBuyType("prk", "gem-").Count];
+		spin.rewardDatas = new SpinRewardData[shopSpinKeys.Length - 1 + DShopMaster.GetKeyByTypeAndBuyType("prk", "gem-").Count];
 
 		SceneBuilder.Add<CUIMenuSpinReward>();
 	}

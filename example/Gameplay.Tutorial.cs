@@ -33,11 +33,7 @@ public static partial class Scenes
 		// full-screen dim overlay; a tap on it calls TutorialBlockingPointerUp
 		GameObject blocking = tutorial.tutorialBlockingObject;
 		blocking.AddComponent<Image>();
-		EventTrigger blockingTrigger = blocking.AddComponent<EventTrigger>();
-		EventTrigger.Entry pointerUp = new EventTrigger.Entry();
-		pointerUp.eventID = EventTriggerType.PointerUp;
-		pointerUp.callback.AddListener((data) => tutorial.TutorialBlockingPointerUp());
-		blockingTrigger.triggers.Add(pointerUp);
+		AddTrigger(blocking.AddComponent<EventTrigger>(), EventTriggerType.PointerUp, tutorial.TutorialBlockingPointerUp);
 		blocking.SetActive(false);
 
 		tutorialDialog.rectTransform = tutorialDialog.dialogGameobject.GetComponent<RectTransform>();
@@ -59,14 +55,8 @@ public static partial class Scenes
 		{
 			// the tab button: pointer down / up as the scene's EventTrigger calls them
 			EventTrigger tabTrigger = viewerTabObject.AddComponent<EventTrigger>();
-			EventTrigger.Entry tabDown = new EventTrigger.Entry();
-			tabDown.eventID = EventTriggerType.PointerDown;
-			tabDown.callback.AddListener((data) => CUIBot.instance.TabPointerDown(1));
-			tabTrigger.triggers.Add(tabDown);
-			EventTrigger.Entry tabUp = new EventTrigger.Entry();
-			tabUp.eventID = EventTriggerType.PointerUp;
-			tabUp.callback.AddListener((data) => CUIBot.instance.TabClicked(1));
-			tabTrigger.triggers.Add(tabUp);
+			AddTrigger(tabTrigger, EventTriggerType.PointerDown, () => CUIBot.instance.TabPointerDown(1));
+			AddTrigger(tabTrigger, EventTriggerType.PointerUp, () => CUIBot.instance.TabClicked(1));
 		}
 
 		GameObject[] targets = {

@@ -56,7 +56,7 @@ public static partial class Scenes
 		uiSuperstarPopup.superstarBoxes = new CUISuperstarBox[superstarBoxTypes.Length];
 		for (int i = 0; i < superstarBoxTypes.Length; i++)
 		{
-			uiSuperstarPopup.superstarBoxes[i] = MenuChild<CUISuperstarBox>(uiSuperstarPopup, superstarBoxTypes[i]);
+			uiSuperstarPopup.superstarBoxes[i] = Child<CUISuperstarBox>(uiSuperstarPopup, superstarBoxTypes[i]);
 		}
 
 		talkingCharacter = SceneBuilder.Add<CTalkingCharacter>();

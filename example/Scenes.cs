@@ -79,6 +79,14 @@ public static partial class Scenes
 		PopupParts();
 	}
 
+	/* A new child object of that parent, holding a T */
+	static T Child<T>(Component parent, string name) where T : Component
+	{
+		GameObject g = new GameObject(name);
+		g.transform.SetParent(parent.transform, false);
+		return g.AddComponent<T>();
+	}
+
 	/* Each popup's own parts sit inside the popup object that its Show/Hide set active; animators, which play while
 	   the popup is hidden, and the parts the code shows apart stay beside it. */
 	static void PopupParts(params GameObject[] apart)
@@ -88,7 +96,7 @@ public static partial class Scenes
 			foreach (FieldInfo field in script.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 			{
 				GameObject popup = field.GetValue(script) as GameObject;
-				if (!field.Name.EndsWith("opup") || popup == null || popup.transform.parent != script.transform) continue;
+				if (!field.Name.EndsWith("popup", StringComparison.OrdinalIgnoreCase) || popup == null || popup.transform.parent != script.transform) continue;
 				foreach (Transform part in script.transform)
 				{
 					if (part != popup.transform && part.GetComponent<Animator>() == null && Array.IndexOf(apart, part.gameObject) < 0) part.SetParent(popup.transform, false);
