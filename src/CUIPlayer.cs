@@ -213,7 +213,7 @@ public class CUIPlayer : MonoBehaviour
             return;
         }
 
-        if (uiBotScript.GetVisibleState() != 1)
+        if (uiBotScript.GetVisibleState() != CGameVisibilityType.Visible)
         {
             return;
         }

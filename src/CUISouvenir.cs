@@ -86,7 +86,7 @@ public class CUISouvenir : MonoBehaviour
 
 	void SetActiveButtons()
 	{
-		if (!uiBotSouvenirCamera.isActiveAndEnabled || uiBotScript.GetVisibleState() != 1)
+		if (!uiBotSouvenirCamera.isActiveAndEnabled || uiBotScript.GetVisibleState() != CGameVisibilityType.Visible)
 		{
 			return;
 		}

@@ -150,7 +150,7 @@ public class CUIViewer : MonoBehaviour
 
 	public bool GetViewerBotVisibleState()
 	{
-		return uiBotViewerCamera.isActiveAndEnabled && uiBotScript.GetVisibleState() == 1;
+		return uiBotViewerCamera.isActiveAndEnabled && uiBotScript.GetVisibleState() == CGameVisibilityType.Visible;
 	}
 
 	public void UpdateHypeMeterByIndex(int index, double value)
