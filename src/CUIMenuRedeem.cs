@@ -378,10 +378,10 @@ public class CUIMenuRedeem : MonoBehaviour
         }
 
         currentTick = 0.0f;
-        Vector3 currenBigtScale = redeemRewardRectTransform.localScale;
+        Vector3 currentBigScale = redeemRewardRectTransform.localScale;
         while (currentTick < smallDuration)
         {
-            redeemRewardRectTransform.localScale = Vector3.Lerp(currenBigtScale, smallVecScale, currentTick / smallDuration);
+            redeemRewardRectTransform.localScale = Vector3.Lerp(currentBigScale, smallVecScale, currentTick / smallDuration);
             currentTick += Time.deltaTime;
             yield return CConst.instance.waitForEndofFrame;
         }

@@ -451,11 +451,11 @@ public class CUIMenuSpin : MonoBehaviour {
 
         currentTick = 0f;
 
-        Vector3 currenBigtScale = infoRectTransform.localScale;
+        Vector3 currentBigScale = infoRectTransform.localScale;
 
         while (currentTick < smallDuration)
         {
-            infoRectTransform.localScale = Vector3.Lerp(currenBigtScale, smallVecScale, (currentTick / smallDuration));
+            infoRectTransform.localScale = Vector3.Lerp(currentBigScale, smallVecScale, (currentTick / smallDuration));
             currentTick += Time.deltaTime;
             yield return CConst.instance.waitForEndofFrame;
         }

@@ -52,7 +52,7 @@ public class CUIMerchandisePopup : MonoBehaviour
 	private Coroutine lightEffectCoroutine;
 	private float lightEffectScaleAddition = 0.6f;
 	private float lightEffectDeltaScaleAnim = 0.1f;
-	private float lightEffectDelaScaleSpeed = 0.3f;
+	private float lightEffectDeltaScaleSpeed = 0.3f;
 	private Vector3 currentLightEffectScale = Vector3.one;
 
 	private Coroutine impactEffectCoroutine;
@@ -243,7 +243,7 @@ public class CUIMerchandisePopup : MonoBehaviour
 		float currentDeltaScaleMultiplier = 1;
 		while (true)
 		{
-			currentDeltaScale += (currentDeltaScaleMultiplier * Time.deltaTime) * lightEffectDelaScaleSpeed;
+			currentDeltaScale += (currentDeltaScaleMultiplier * Time.deltaTime) * lightEffectDeltaScaleSpeed;
 			
 			if(currentDeltaScale >= lightEffectDeltaScaleAnim || currentDeltaScale <= -lightEffectDeltaScaleAnim)
 			{

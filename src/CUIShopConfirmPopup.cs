@@ -31,8 +31,8 @@ public class CUIShopConfirmPopup : MonoBehaviour
 
         shopId = id;
 
-        CSpriteRespository spriteReposioty = DShopMaster.GetIcon(shopId);
-        spriteReposioty.ApplySpriteRepository(ref shopIcon);
+        CSpriteRespository spriteRepository = DShopMaster.GetIcon(shopId);
+        spriteRepository.ApplySpriteRepository(ref shopIcon);
 
         double discount = 0.0;
         if(CShop.instance.promoItemId == shopId && CShop.instance.CanBuyPromo())
