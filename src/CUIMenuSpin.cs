@@ -37,7 +37,7 @@ public class CUIMenuSpin : MonoBehaviour {
 
     public RectTransform infoRectTransform;
     public ParticleSystem infoParticle;
-    public UnityEngine.UI.LayoutElement infoImageLayout;
+    public LayoutElement infoImageLayout;
     public Image infoImage;
     public Text infoText;
     public CLoadingText infoTextScript;
@@ -48,7 +48,7 @@ public class CUIMenuSpin : MonoBehaviour {
     WaitForSeconds wfm = new WaitForSeconds(CConst.cSecondPerMinute);
     WaitForSeconds wfs = new WaitForSeconds(1f);
 
-    List<string> spinRewardDict = new List<string>() { "Spin05", "Spin02", "Spin03", "Spin06", "Spin04", "Spin07", "RandomPerk", "Spin08" };
+    List<string> wheelRewardKeys = new List<string>() { "Spin05", "Spin02", "Spin03", "Spin06", "Spin04", "Spin07", "RandomPerk", "Spin08" };
 
     public int _totalSpinCost = 0;
     int spinGemCost = 0;
@@ -231,20 +231,20 @@ public class CUIMenuSpin : MonoBehaviour {
 
         Vector3 rotations = spinArea.localEulerAngles;
 
-        double radians = (rotations.z + 22.5) % 360d;
+        double degrees = (rotations.z + 22.5) % 360d;
 
-        if (radians < 0)
+        if (degrees < 0)
         {
-            radians += 360d;
+            degrees += 360d;
         }
 
-        wheelIndex = (int)(radians / 45d);
+        wheelIndex = (int)(degrees / 45d);
         if (wheelIndex >= 9)
         {
             wheelIndex = 0;
         }
 
-        string rewardKey = spinRewardDict[wheelIndex];
+        string rewardKey = wheelRewardKeys[wheelIndex];
 
         if (rewardKey.Equals("RandomPerk"))
         {
