@@ -206,22 +206,22 @@ public class CUISuperstarBox : MonoBehaviour {
         bonusTextTransform.localScale = Vector3.one;
     }
 
-    public void UpdateBonusValue(int level, double mult1 = 1.0f, double mult2 = 1.0f, double mult3 = 1.0f)
+    public void UpdateBonusValue(int level, double tapBonusRate = 1.0f, double critMultBonusRate = 1.0f, double viewerBonusRate = 1.0f)
     {
         CSuperstarValue superstarData = DSuperstar.superstarTable[new CSuperstarKey(level)];
         double bonusValue = 0.0f;
 
         if (bonusType == "bn-tap-up")
         {
-            bonusValue = superstarData.tapBonusValue * mult1;
+            bonusValue = superstarData.tapBonusValue * tapBonusRate;
         }
         else if (bonusType == "bn-viewer-up")
         {
-            bonusValue = superstarData.viewerBonusValue * mult3;
+            bonusValue = superstarData.viewerBonusValue * viewerBonusRate;
         }
         else if (bonusType == "bn-critmult-up")
         {
-            bonusValue = superstarData.critMultBonusValue * mult2;
+            bonusValue = superstarData.critMultBonusValue * critMultBonusRate;
         }
 
         bonusText.text = DBonusMaster.GetBonusStringFormat(bonusType, bonusValue);
