@@ -602,15 +602,15 @@ public class CUISouvenirElement : MonoBehaviour
 
     public void SetBonusIconDisplay(int index, bool status)
     {
-        CSouvenirBonusValue temp = DSouvenirBonus.souvenirBonusTable.Where(s => s.souvenirId == this.name && s.bonusIndex == index).First();
+        CSouvenirBonusValue bonusRow = DSouvenirBonus.souvenirBonusTable.Where(s => s.souvenirId == this.name && s.bonusIndex == index).First();
 
         if (status)
         {
-            DSouvenirBonusMaster.GetSouvenirBonusIcon(temp.bonusId).ApplySpriteRepository(ref bonusIcons[index]);
+            DSouvenirBonusMaster.GetSouvenirBonusIcon(bonusRow.bonusId).ApplySpriteRepository(ref bonusIcons[index]);
         }
         else
         {
-            DSouvenirBonusMaster.GetSouvenirBonusIcon(temp.bonusId + "-locked").ApplySpriteRepository(ref bonusIcons[index]);
+            DSouvenirBonusMaster.GetSouvenirBonusIcon(bonusRow.bonusId + "-locked").ApplySpriteRepository(ref bonusIcons[index]);
         }
     }
 
