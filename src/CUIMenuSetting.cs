@@ -257,20 +257,20 @@ public class CUIMenuSetting : MonoBehaviour
 
     void UpdateBGMBar(Vector2? newSize = null)
     {
-        Vector2 diff, posSize;
+        Vector2 barSize, posSize;
         if (newSize == null)
         {
-            diff = new Vector2((CSound.instance.bgmVolume * (MAX_BAR_WIDTH - MIN_BAR_WIDTH)) + MIN_BAR_WIDTH, BAR_HEIGHT);
+            barSize = new Vector2((CSound.instance.bgmVolume * (MAX_BAR_WIDTH - MIN_BAR_WIDTH)) + MIN_BAR_WIDTH, BAR_HEIGHT);
         }
         else
         {
-            diff = newSize.Value;
+            barSize = newSize.Value;
         }
 
-        musicBarRectTransform.sizeDelta = diff;
+        musicBarRectTransform.sizeDelta = barSize;
 
         posSize = new Vector2();
-        posSize.x = diff.x + CIRCLE_DISTANCE;
+        posSize.x = barSize.x + CIRCLE_DISTANCE;
         posSize.y = 0f;
 
         musicCircleRectTransform.anchoredPosition = posSize;
@@ -286,19 +286,19 @@ public class CUIMenuSetting : MonoBehaviour
 
     void UpdateSFXBar(Vector2? newSize = null)
     {
-        Vector2 diff, posSize;
+        Vector2 barSize, posSize;
         if (newSize == null)
         {
-            diff = new Vector2((CSound.instance.sfxVolume * (MAX_BAR_WIDTH - MIN_BAR_WIDTH)) + MIN_BAR_WIDTH, BAR_HEIGHT);
+            barSize = new Vector2((CSound.instance.sfxVolume * (MAX_BAR_WIDTH - MIN_BAR_WIDTH)) + MIN_BAR_WIDTH, BAR_HEIGHT);
         }
         else
         {
-            diff = newSize.Value;
+            barSize = newSize.Value;
         }
-        sfxBarRectTransform.sizeDelta = diff;
+        sfxBarRectTransform.sizeDelta = barSize;
 
         posSize = new Vector2();
-        posSize.x = diff.x + CIRCLE_DISTANCE;
+        posSize.x = barSize.x + CIRCLE_DISTANCE;
         posSize.y = 0;
 
         sfxCircleRectTransform.anchoredPosition = posSize;
