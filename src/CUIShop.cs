@@ -65,11 +65,11 @@ public class CUIShop : MonoBehaviour
     #region function
     private void InitializeUIShopTab()
     {
-        float tabHeight = tabParent.rect.width - 1f;
+        float totalWidth = tabParent.rect.width - 1f;
         float overlap = 15.5f;
         float desiredTotalBtnCount = 3; // altho visible only 2, but when dragged exactly haltway, will be 3
 
-        float tabWidth = ((tabHeight + ((desiredTotalBtnCount - 1) * overlap)) / (desiredTotalBtnCount - 0f));
+        float tabWidth = ((totalWidth + ((desiredTotalBtnCount - 1) * overlap)) / desiredTotalBtnCount);
 
 
         float baseX = 0.0f;
