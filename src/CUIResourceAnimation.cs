@@ -6,8 +6,6 @@ public class CUIResourceAnimation : MonoBehaviour {
     
     public Text textObj;
     
-    public CUIResourceAnimation() { }
-    
     public void InitAnimation(CBonusPendingData data) {
         bonusPendingData = data;
         
