@@ -201,8 +201,8 @@ public class CMiniGame : MonoBehaviour, IPermanentData
 		writer.Write(data.SavedPoints.Count);
 		foreach(CMiniGameSavedData savedData in data.SavedPoints)
 		{
-			writer.Write((int)savedData.MiniGameID);
-			writer.Write((float)savedData.Points);
+			writer.Write(savedData.MiniGameID);
+			writer.Write(savedData.Points);
 			int rewardCount = savedData.Rewards == null ? 0 : savedData.Rewards.Count;
 			writer.Write(rewardCount);
 			for(int j = 0; j < rewardCount; j++)
