@@ -12,7 +12,7 @@ public class CSquareEffectGenerator : MonoBehaviour
 	{
 		for (int i = 0; i < count; ++i)
 		{
-			GameObject square = Instantiate(squarePrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject square = Instantiate(squarePrefab, Vector3.zero, Quaternion.identity);
 			square.transform.SetParent(transform, false);
 			StartCoroutine(SquareEffect(square.GetComponent<RectTransform>(), square.GetComponent<Image>()));
 		}
