@@ -195,8 +195,6 @@ public class CSouvenirList : MonoBehaviour, IPermanentData
 
     public string GetSouvenirForMission(int addition)
     {
-        int[] values = souvenirList.Values.ToArray();
-
         int lastIndex = GetLastSouvenirLastIndex();
         if (lastIndex < 0) lastIndex = 0;
         List<string> rawCandidates = new List<string>();
