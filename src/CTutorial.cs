@@ -133,7 +133,6 @@ public class CTutorial : MonoBehaviour, IPermanentData {
 		int[] tutorialGroups = DTutorialMaster.GetTutorialGroup();
 		for (int i = 0; i < tutorialGroups.Length; i++) {
 			if (!tutorialDict.ContainsKey(tutorialGroups[i])) {
-				int firstProgress = DTutorialMaster.GetFirstProgressOnGroup(tutorialGroups[i]);
 				CTutorialProgress newTutorial = new CTutorialProgress(tutorialGroups[i]);
 				tutorialDict.Add(tutorialGroups[i], newTutorial);
 			}
@@ -219,7 +218,7 @@ public class CTutorial : MonoBehaviour, IPermanentData {
 	                    	break;
 	                    }
 	                    case "uibot-anim-state": {
-	                    	conditionFullfilled = (((double)CUIBot.instance.GetUIBotAnimState()) == checkConditionValue);
+	                    	conditionFullfilled = (CUIBot.instance.GetUIBotAnimState() == checkConditionValue);
 	                    	break;
 	                    }
 	                    case "uibottab-anim-state": {
@@ -256,7 +255,7 @@ public class CTutorial : MonoBehaviour, IPermanentData {
 	                    	break;
 	                    }
 	                    case "cancollect-lovebottle": {
-	                    	conditionFullfilled = CLoveBottle.instance.IsReadyToCollect() ? true : false;
+	                    	conditionFullfilled = CLoveBottle.instance.IsReadyToCollect();
 	                    	break;
 	                    }
 	                    case "cancollect-mission": {
@@ -339,7 +338,7 @@ public class CTutorial : MonoBehaviour, IPermanentData {
 				break;
         	}
         	case "uibot-visible-state": {
-        		if (((double) CUIBot.instance.GetVisibleState()) == checkConditionValue) {
+        		if (CUIBot.instance.GetVisibleState() == checkConditionValue) {
 					GoToNextProgress();
 				} else {
 					GoToBranchNextProgress();
@@ -389,7 +388,7 @@ public class CTutorial : MonoBehaviour, IPermanentData {
 
         switch (checkConditionType) {
         	case "uibot-visible-action": {
-				if (((double) CUIBot.instance.GetVisibleState()) != value) {
+				if (CUIBot.instance.GetVisibleState() != value) {
 					CUIBot.instance.StartUIBotAnimation();
 				}
 				break;
