@@ -64,7 +64,7 @@ public class CTutorialDialog : MonoBehaviour
 
     public void SetEndMethod(TutorialDialogEndMethod method)
     {
-        if (this._currentTutorialDialogValue != ((CTutorialDialogValue)null))
+        if (this._currentTutorialDialogValue != null)
         {
             if (_currentTutorialDialogValue.showType == 0)
             {
@@ -116,7 +116,7 @@ public class CTutorialDialog : MonoBehaviour
                 }
             }
             this.StartDialogTextCoroutine();
-            this.rectTransform.anchoredPosition = new Vector2(0f, (float)dialogueValue.posY);
+            this.rectTransform.anchoredPosition = new Vector2(0f, dialogueValue.posY);
         }
         else if (dialogueValue.showType == 1)
         {
@@ -183,20 +183,20 @@ public class CTutorialDialog : MonoBehaviour
 
     private IEnumerator AnimDialogText()
     {
-        while (this.dialogIndex <= (float)this.dialogLength)
+        while (this.dialogIndex <= this.dialogLength)
         {
             if (!this.autoComplete)
             {
                 this.textObject.text = this.GetDialogText();
                 this.dialogIndex += textShowCharacter;
-                if (this.dialogIndex > (float)this.dialogLength && (this.dialogIndex - dialogLength < this.textShowCharacter))
+                if (this.dialogIndex > this.dialogLength && (this.dialogIndex - dialogLength < this.textShowCharacter))
                 {
-                    this.dialogIndex = (float)this.dialogLength;
+                    this.dialogIndex = this.dialogLength;
                 }
             }
             else
             {
-                this.dialogIndex = (float)this.dialogLength;
+                this.dialogIndex = this.dialogLength;
                 this.textObject.text = this.GetDialogText();
                 break;
             }

@@ -9,7 +9,7 @@ public class CTutorialObject : MonoBehaviour
         if (repoObj.repoObject != null)
         {
             repoObj.repoObject.SetActive(true);
-            repoObj.repoObject.GetComponent<RectTransform>().anchoredPosition = new Vector2((float)currValue.posX, (float)currValue.posY);
+            repoObj.repoObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(currValue.posX, currValue.posY);
         }
     }
 
