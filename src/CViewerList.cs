@@ -488,8 +488,8 @@ public class CViewerList : MonoBehaviour, IPermanentData
 		var path = CConst.internalPath + "/" + filename;
 		var tmpPath = CConst.internalPath + "/tmp" + filename;
 
-		bool hadOldHeader = File.Exists(path);
-		var destinationPath = hadOldHeader ? tmpPath : path;
+		bool hadOldFile = File.Exists(path);
+		var destinationPath = hadOldFile ? tmpPath : path;
 
 		try {
 			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
@@ -501,7 +501,7 @@ public class CViewerList : MonoBehaviour, IPermanentData
 			bf.Serialize(file, data);
 			file.Close();
 
-			if (hadOldHeader) {
+			if (hadOldFile) {
 				File.Replace(tmpPath, path, null);
 			}
 		}
