@@ -390,11 +390,11 @@ public class CWheelSpin : MonoBehaviour, IPermanentData
 
             string tmpPath = CConst.internalPath + "/tmp" + filename;
             bool isMainFileExist = File.Exists(path);
-            string modeFilePath = isMainFileExist ? tmpPath : path;
+            string savePath = isMainFileExist ? tmpPath : path;
 
             try
             {
-                using FileStream stream = File.Create(modeFilePath);
+                using FileStream stream = File.Create(savePath);
                 CWheelSpinDataHandler data = new CWheelSpinDataHandler();
                 data.lastFreeSpinDate = lastFreeSpinDate;
                 data.freeSpinQuota = freeSpinQuota;
