@@ -80,7 +80,7 @@ public class CMerchandise : MonoBehaviour, IPermanentData
 
 	public string AddNewMerchandise(string desiredMerchandise = "")
 	{
-		string status = string.Empty;
+		string merchandiseName = string.Empty;
 
 		if (desiredMerchandise == string.Empty)
 		{
@@ -114,36 +114,36 @@ public class CMerchandise : MonoBehaviour, IPermanentData
 			{
 				ClearExcludeMerchandise();
 				int rand = UnityEngine.Random.Range(0, restMerchList.Count);
-				status = restMerchList[rand];
+				merchandiseName = restMerchList[rand];
 			}
 			else
 			{
 				int rand = UnityEngine.Random.Range(0, filteredNotExcludedMerch.Count);
-				status = filteredNotExcludedMerch[rand];
+				merchandiseName = filteredNotExcludedMerch[rand];
 			}
 		}
 		else
 		{
-			status = desiredMerchandise;
+			merchandiseName = desiredMerchandise;
 		}
 
-		if (ownedMerchandise.ContainsKey(status))
+		if (ownedMerchandise.ContainsKey(merchandiseName))
 		{
-			ownedMerchandise[status] = 1;
+			ownedMerchandise[merchandiseName] = 1;
 		}
 		else
 		{
-			ownedMerchandise.Add(status, 1);
+			ownedMerchandise.Add(merchandiseName, 1);
 		}
 
 		refreshRevealCost = true;
 
 		// Add corresponding merchandise bonus
-		CMerchandiseValue merchandiseVal = DMerchandise.merchandiseTable[new CMerchandiseKey(status, 1)];
+		CMerchandiseValue merchandiseVal = DMerchandise.merchandiseTable[new CMerchandiseKey(merchandiseName, 1)];
 		
-		CBonus.instance.ChangeMerchandiseBonus(status, merchandiseVal.currValue);
+		CBonus.instance.ChangeMerchandiseBonus(merchandiseName, merchandiseVal.currValue);
 
-		return status;
+		return merchandiseName;
 	}
 
 	public double GetMerchandiseRevealPrice()
