@@ -73,10 +73,10 @@ public class CTutorialGuide : MonoBehaviour
     {
         if (reclaimDict.ContainsKey(id))
         {
-            GameObject clone = repo.repoObject;
-            clone.transform.SetParent(reclaimDict[id].oldParent.transform, false);
-            clone.transform.position = reclaimDict[id].worldPosition;
-            clone.transform.SetSiblingIndex(reclaimDict[id].oldSiblingIndex);
+            GameObject repoObject = repo.repoObject;
+            repoObject.transform.SetParent(reclaimDict[id].oldParent.transform, false);
+            repoObject.transform.position = reclaimDict[id].worldPosition;
+            repoObject.transform.SetSiblingIndex(reclaimDict[id].oldSiblingIndex);
             if (repo.repoObject.GetComponent<SpriteRenderer>() != null)
             {
                 repo.repoObject.transform.localScale = Vector3.one;
