@@ -70,9 +70,9 @@ public class CUICurrencyPopup : MonoBehaviour
             // Set scale
             float scaleAdditionInst = (i * maxSizeAddition) / currencyLength;
         
-            GameObject gameObject = GameObject.Instantiate(prefabGameObject, Vector3.zero, Quaternion.identity) as GameObject;
-            gameObject.transform.SetParent(contentTransform, false);
-            CUICurrencyElement currencyElement = gameObject.GetComponent<CUICurrencyElement>();
+            GameObject elementObject = GameObject.Instantiate(prefabGameObject, Vector3.zero, Quaternion.identity);
+            elementObject.transform.SetParent(contentTransform, false);
+            CUICurrencyElement currencyElement = elementObject.GetComponent<CUICurrencyElement>();
 
             // If first row
             if(i == 0)
