@@ -58,11 +58,11 @@ public class CUIMenuMission : MonoBehaviour
 
         spriteRepository[missionElement.rewardType].ApplySpriteRepository(ref rewardIcon);
 
-        double additionalMuly = missionElement.rewardType == 0 ? CGame.instance.GetTotalRate() : 1d;
-        txt1.text = string.Format("+{0} ", CConverter.ToFormatString(missionElement.rewardValue * additionalMuly, 2, false));
+        double rewardMultiplier = missionElement.rewardType == 0 ? CGame.instance.GetTotalRate() : 1d;
+        txt1.text = string.Format("+{0} ", CConverter.ToFormatString(missionElement.rewardValue * rewardMultiplier, 2, false));
 
         spriteRepository[missionElement.rewardType].ApplySpriteRepository(ref img1);
-        img1LayoutElement.preferredHeight = (float)(missionElement.rewardType == 0 ? 35 : 40);
+        img1LayoutElement.preferredHeight = missionElement.rewardType == 0 ? 35 : 40;
         txt2.gameObject.SetActive(false);
         txt2.text = string.Empty;
 
