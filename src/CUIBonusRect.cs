@@ -75,8 +75,8 @@ public class CUIBonusRect : MonoBehaviour
 
     public void EnableParticleSystem()
     {
-        var main = _particleSystem.emission;
-        main.enabled = true;
+        var emission = _particleSystem.emission;
+        emission.enabled = true;
 
         StartCoroutine(DelayDisableParticleSystem(2f));
     }
@@ -90,8 +90,8 @@ public class CUIBonusRect : MonoBehaviour
 
     public void DisableParticleSystem()
     {
-        var main = _particleSystem.emission;
-        main.enabled = false;
+        var emission = _particleSystem.emission;
+        emission.enabled = false;
     }
     void Update()
     {
