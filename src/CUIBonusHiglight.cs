@@ -378,44 +378,44 @@ public class CUIBonusHiglight : MonoBehaviour {
 	}
 
 	private void ApplySprite() {
-		string tmpStr = string.Empty;
+		string iconName = string.Empty;
 		int index = 0;
 
 		switch (activeQueueData.highlightType) {
 			case "bn-tap-up":			
-				tmpStr = "tap";
+				iconName = "tap";
 				break;
 			case "bn-tap-down":			
-				tmpStr = "tap";
+				iconName = "tap";
 				index = 1;
 				break;
 			case "bn-tap-auto":			
-				tmpStr = "tap-auto";
+				iconName = "tap-auto";
 				break;
 			case "bn-viewer-up":			
-				tmpStr = "viewer";
+				iconName = "viewer";
 				break;
 			case "bn-viewer-down":			
-				tmpStr = "viewer";
+				iconName = "viewer";
 				index = 1;
 				break;
 			case "bn-souvenir-up":			
-				tmpStr = "souvenir";
+				iconName = "souvenir";
 				break;
 			case "bn-souvenir-down":			
-				tmpStr = "souvenir";
+				iconName = "souvenir";
 				index = 1;
 				break;
 			case "bn-critmult-up":			
-				tmpStr = "crit-mult";
+				iconName = "crit-mult";
 				break;
 			case "bn-critchance-up":			
-				tmpStr = "crit-chance";
+				iconName = "crit-chance";
 				break;
 		}
 
 		for (int i = 0; i < iconRepo.Length; ++i) {
-			if (iconRepo[i].name == tmpStr) {
+			if (iconRepo[i].name == iconName) {
 				iconRepo[i].ApplySpriteRepository(ref iconImage);
 			}
 		}
