@@ -128,13 +128,11 @@ public class CUIBonusHiglight : MonoBehaviour {
 		float targetRotationValue = rotationValue;
 		float targetDuration = jumpDuration;
 
-		Vector3 vecOneValue = Vector3.one;
-
 		float tick = 0f;
 
 		// scale up
 		while (tick < scaleUpDuration) {
-			gameObject.transform.localScale = vecOneValue + (vecOneValue * (scaleUpValue - 1f) * tick / scaleUpDuration);
+			gameObject.transform.localScale = Vector3.one + (Vector3.one * (scaleUpValue - 1f) * tick / scaleUpDuration);
 
 			tick += Time.deltaTime;
 			yield return CConst.instance.waitForEndofFrame;
@@ -146,7 +144,7 @@ public class CUIBonusHiglight : MonoBehaviour {
 
 		// scale down
 		while (tick < scaleUpDuration) {
-			gameObject.transform.localScale = startScale - (vecOneValue * (currentScaleX - 1f) * tick / scaleUpDuration);			
+			gameObject.transform.localScale = startScale - (Vector3.one * (currentScaleX - 1f) * tick / scaleUpDuration);			
 
 			tick += Time.deltaTime;
 			yield return CConst.instance.waitForEndofFrame;
