@@ -95,20 +95,20 @@ public class CUIJobOfferPopup : MonoBehaviour
 			}
 			else
 			{
-				int tempIndex = -1;
+				int repoIndex = -1;
 				for(int z = 0; z < rewardSpriteRepo.Length; z++)
 				{
 					if(rewardSpriteRepo[z].name == splitKey[0])
 					{
-						tempIndex = z;
+						repoIndex = z;
 						break;
 					}
 				}
 
-				if(tempIndex > -1)
+				if(repoIndex > -1)
 				{
 					rewardIconImage.gameObject.SetActive(true);
-					rewardSpriteRepo[tempIndex].ApplySpriteRepository(ref rewardIconImage);
+					rewardSpriteRepo[repoIndex].ApplySpriteRepository(ref rewardIconImage);
 
 					if(splitKey[1] == "up")
 						rewardIconArrowImage.sprite = CConst.instance.arrowUpSprite;
