@@ -95,7 +95,6 @@ public class CUIBonusNotification : MonoBehaviour, IPermanentData {
 	}
 
 	void Start() {
-		string[] idUniques = bonusNotificationList.Select(b => b.type).Distinct().ToArray();
 	}
 
 	public void RemoveSuperstarBonus(string type) {
