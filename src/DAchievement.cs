@@ -77,8 +77,8 @@ public class DAchievement : MonoBehaviour
     public static void LoadData()
     {
         achievementTable.Clear();
-        string filePath = DData.DecryptData("Achievement");
-        string[] lines = filePath.Split(new char[] { '\n', '\r' });
+        string text = DData.DecryptData("Achievement");
+        string[] lines = text.Split(new char[] { '\n', '\r' });
         for (int i = 1; i < lines.Length; i++)
         {
             if (lines[i].Length == 0)

@@ -25,8 +25,8 @@ public class DBonusMaster
     public static void LoadData()
     {
         bonusMasterTable.Clear();
-        string filePath = DData.DecryptData("BonusMaster");
-        string[] lines = filePath.Split(new char[] { '\n', '\r' });
+        string text = DData.DecryptData("BonusMaster");
+        string[] lines = text.Split(new char[] { '\n', '\r' });
         for (int i = 1; i < lines.Length; i++)
         {
             if (lines[i].Length == 0)

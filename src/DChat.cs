@@ -62,8 +62,8 @@ public class DChat
 	public static void LoadData()
 	{
 		chatTable.Clear();
-		string filePath = DData.DecryptData("Chat");
-		string[] lines = filePath.Split(new char[]
+		string text = DData.DecryptData("Chat");
+		string[] lines = text.Split(new char[]
 		{
 			'\n',
 			'\r'

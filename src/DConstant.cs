@@ -25,8 +25,8 @@ public class DConstant
 	public static void LoadData()
 	{
 		constantTable.Clear();
-		string filePath = DData.DecryptData("Constant");
-		string[] lines = filePath.Split(new char[]
+		string text = DData.DecryptData("Constant");
+		string[] lines = text.Split(new char[]
 		{
 			'\n',
 			'\r'

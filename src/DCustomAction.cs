@@ -49,8 +49,8 @@ public class DCustomAction
 	public static void LoadData()
 	{
 		customActionTable.Clear();
-		string filePath = DData.DecryptData("CustomAction");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("CustomAction");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

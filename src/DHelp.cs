@@ -34,8 +34,8 @@ public class DHelp : MonoBehaviour
 	public static void LoadData()
 	{
 		helpTable.Clear();
-		string filePath = DData.DecryptData("Help");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("Help");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

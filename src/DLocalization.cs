@@ -15,8 +15,8 @@ public class DLocalization
 	public static void UpdateData(string language)
 	{
 		localizationTable.Clear();
-		string filePath = DData.DecryptData("Localization");
-		string[] lines = filePath.Split(new char[]
+		string text = DData.DecryptData("Localization");
+		string[] lines = text.Split(new char[]
 		{
 			'\n',
 			'\r'

@@ -41,8 +41,8 @@ public class DLocation
 	public static void LoadData()
 	{
 		locationTable.Clear();
-		string filePath = DData.DecryptData("Location");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("Location");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

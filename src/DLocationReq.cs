@@ -39,8 +39,8 @@ public class DLocationReq
 	public static void LoadData()
 	{
 		locationReqTable.Clear();
-		string filePath = DData.DecryptData("LocationReq");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("LocationReq");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

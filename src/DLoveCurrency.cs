@@ -7,8 +7,8 @@ public class DLoveCurrency
 	public static void LoadData()
 	{
 		loveCurrency.Clear();
-		string filePath = DData.DecryptData("LoveCurrency");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("LoveCurrency");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

@@ -22,8 +22,8 @@ public class DMTBLevelSequence
 	public static void LoadData()
 	{
 		levelSequenceTable.Clear();
-		string filePath = DData.DecryptData("MTBLevelSequence");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("MTBLevelSequence");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

@@ -19,8 +19,8 @@ public class DMTBSequence
 	public static void LoadData()
 	{
 		sequenceTable.Clear();
-		string filePath = DData.DecryptData("MTBSequence");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("MTBSequence");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

@@ -43,8 +43,8 @@ public class DMerchandise
 	public static void LoadData()
 	{
 		merchandiseTable.Clear();
-		string filePath = DData.DecryptData("Merchandise");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("Merchandise");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

@@ -57,8 +57,8 @@ public class DMerchandiseMaster : MonoBehaviour
 	public static void LoadData()
 	{
 		merchandiseMasterTable.Clear();
-		string filePath = DData.DecryptData("MerchandiseMaster");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("MerchandiseMaster");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

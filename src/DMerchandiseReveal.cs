@@ -39,8 +39,8 @@ public class DMerchandiseReveal
 	public static void LoadData()
 	{
 		merchandiseRevealTable.Clear();
-		string filePath = DData.DecryptData("MerchandiseReveal");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("MerchandiseReveal");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

@@ -22,8 +22,8 @@ public class DMiniGameReward
 	public static void LoadData()
 	{
 		miniGameRewardTable.Clear();
-		string filePath = DData.DecryptData("MiniGameReward");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("MiniGameReward");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

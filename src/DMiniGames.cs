@@ -19,8 +19,8 @@ public class DMiniGames
 	public static void LoadData()
 	{
 		miniGameTable.Clear();
-		string filePath = DData.DecryptData("MiniGames");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("MiniGames");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

@@ -55,8 +55,8 @@ public class DMission
 	public static void LoadData()
 	{
 		missionTable.Clear();
-		string filePath = DData.DecryptData("Mission");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("Mission");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

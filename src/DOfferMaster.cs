@@ -65,8 +65,8 @@ public class DOfferMaster : MonoBehaviour
 	public static void LoadData()
 	{
 		offerMasterTable.Clear();
-		string filePath = DData.DecryptData("OfferMaster");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("OfferMaster");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

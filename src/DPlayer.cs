@@ -48,8 +48,8 @@ public class DPlayer
 	{
 		playerTable.Clear();
 		maxPlayerLevel = 0;
-		string filePath = DData.DecryptData("Player");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("Player");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

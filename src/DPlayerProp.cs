@@ -28,8 +28,8 @@ public class DPlayerProp
 	public static void LoadData()
 	{
 		playerPropTable.Clear();
-		string filePath = DData.DecryptData("PlayerProp");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("PlayerProp");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

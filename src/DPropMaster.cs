@@ -54,8 +54,8 @@ public class DPropMaster : MonoBehaviour
 	public static void LoadData()
 	{
 		propTable.Clear();
-		string filePath = DData.DecryptData("PropMaster");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("PropMaster");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

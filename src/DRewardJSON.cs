@@ -21,8 +21,8 @@ public class DRewardJSON
 	public static void LoadData()
 	{
 		rewardJSONTable.Clear();
-		string filePath = DData.DecryptData("RewardJSON");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("RewardJSON");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

@@ -74,8 +74,8 @@ public class DShopMaster : MonoBehaviour
     public static void LoadData()
     {
         shopTable.Clear();
-        string filePath = DData.DecryptData("ShopMaster");
-        string[] lines = filePath.Split(new char[] { '\n', '\r' });
+        string text = DData.DecryptData("ShopMaster");
+        string[] lines = text.Split(new char[] { '\n', '\r' });
         for (int i = 1; i < lines.Length; i++)
         {
             if (lines[i].Length == 0)

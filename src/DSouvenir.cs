@@ -51,8 +51,8 @@ public class DSouvenir
 	{
 		souvenirTable.Clear();
 		maxSouvenirLevel = 0;
-		string filePath = DData.DecryptData("Souvenir");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("Souvenir");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

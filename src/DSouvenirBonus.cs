@@ -26,8 +26,8 @@ public class DSouvenirBonus
 	public static void LoadData()
 	{
 		souvenirBonusTable.Clear();
-		string filePath = DData.DecryptData("SouvenirBonus");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("SouvenirBonus");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

@@ -49,8 +49,8 @@ public class DSouvenirBonusMaster : MonoBehaviour
 	public static void LoadData()
 	{
 		souvenirBonusMasterTable.Clear();
-		string filePath = DData.DecryptData("SouvenirBonusMaster");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("SouvenirBonusMaster");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

@@ -43,8 +43,8 @@ public class DSouvenirMaster
 	public static void LoadData()
 	{
 		souvenirMasterTable.Clear();
-		string filePath = DData.DecryptData("SouvenirMaster");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("SouvenirMaster");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

@@ -66,8 +66,8 @@ public class DSpinRewardMaster : MonoBehaviour
     public static void LoadData()
     {
         spinRewardTable.Clear();
-        string filePath = DData.DecryptData("SpinRewardMaster");
-        string[] lines = filePath.Split(new char[] { '\n', '\r' });
+        string text = DData.DecryptData("SpinRewardMaster");
+        string[] lines = text.Split(new char[] { '\n', '\r' });
         for (int i = 1; i < lines.Length; i++)
         {
             if (lines[i].Length == 0)

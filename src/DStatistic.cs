@@ -46,8 +46,8 @@ public class DStatistic
 	public static void LoadData()
 	{
 		statisticTable.Clear();
-		string filePath = DData.DecryptData("Statistic");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("Statistic");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

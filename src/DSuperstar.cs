@@ -50,8 +50,8 @@ public class DSuperstar
 	{
 		superstarTable.Clear();
 		maxSuperstarLevel = 0;
-		string filePath = DData.DecryptData("Superstar");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("Superstar");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

@@ -19,8 +19,8 @@ public class DTalkingChara
 	public static void LoadData()
 	{
 		talkingCharaTable.Clear();
-		string filePath = DData.DecryptData("TalkingChara");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("TalkingChara");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

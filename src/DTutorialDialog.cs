@@ -23,8 +23,8 @@ public class DTutorialDialog
 	public static void LoadData()
 	{
 		tutorialDialogTable.Clear();
-		string filePath = DData.DecryptData("TutorialDialog");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("TutorialDialog");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

@@ -24,8 +24,8 @@ public class DTutorialGuiding
 	public static void LoadData()
 	{
 		tutorialGuidingTable.Clear();
-		string filePath = DData.DecryptData("TutorialGuiding");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("TutorialGuiding");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

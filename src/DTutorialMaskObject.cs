@@ -25,8 +25,8 @@ public class DTutorialMaskObject
 	public static void LoadData()
 	{
 		tutorialMaskObjectTable.Clear();
-		string filePath = DData.DecryptData("TutorialMaskObject");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("TutorialMaskObject");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

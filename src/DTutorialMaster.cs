@@ -38,8 +38,8 @@ public class DTutorialMaster
 	public static void LoadData()
 	{
 		tutorialMasterTable.Clear();
-		string filePath = DData.DecryptData("TutorialMaster");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("TutorialMaster");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

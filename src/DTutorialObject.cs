@@ -22,8 +22,8 @@ public class DTutorialObject
 	public static void LoadData()
 	{
 		tutorialObjectTable.Clear();
-		string filePath = DData.DecryptData("TutorialObject");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("TutorialObject");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

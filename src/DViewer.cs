@@ -51,8 +51,8 @@ public class DViewer
 	{
 		viewerTable.Clear();
 		maxViewerLevel = 0;
-		string filePath = DData.DecryptData("Viewer");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("Viewer");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)

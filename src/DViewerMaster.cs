@@ -45,8 +45,8 @@ public class DViewerMaster
 	public static void LoadData()
 	{
 		viewerMasterTable.Clear();
-		string filePath = DData.DecryptData("ViewerMaster");
-		string[] lines = filePath.Split(new char[] { '\n', '\r' });
+		string text = DData.DecryptData("ViewerMaster");
+		string[] lines = text.Split(new char[] { '\n', '\r' });
 		for (int i = 1; i < lines.Length; i++)
 		{
 			if (lines[i].Length == 0)
