@@ -66,7 +66,7 @@ namespace UnityEngine
 			object r;
 			try { r = m.Invoke(c, a); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return; }
-			if (r is IEnumerator e2 && c is MonoBehaviour mb) mb.StartCoroutine(e2);
+			if (r is IEnumerator routine && c is MonoBehaviour mb) mb.StartCoroutine(routine);
 		}
 
 		internal static Component AddComponentInternal(GameObject g, Type t)
@@ -529,9 +529,9 @@ namespace UnityEngine
 						.SelectMany(g => g.components).Where(t.IsInstanceOfType).ToArray();
 					if (found.Length == 1) return found[0];
 				}
-				GameObject g2 = Child(owner, name);
-				if (t == typeof(Transform) || t == typeof(RectTransform)) return g2.transform;
-				Component c = g2.AddComponent(t.IsAbstract ? ConcreteFor(t) : t);
+				GameObject child = Child(owner, name);
+				if (t == typeof(Transform) || t == typeof(RectTransform)) return child.transform;
+				Component c = child.AddComponent(t.IsAbstract ? ConcreteFor(t) : t);
 				if (c is MonoBehaviour) Wire(c);
 				return c;
 			}
