@@ -364,7 +364,7 @@ namespace UnityEngine
 			if (rotation.HasValue) copy.transform.rotation = rotation.Value;
 			if (buildingScene != null) { copy.sceneValue = buildingScene; pendingAwake.AddRange(created); }
 			else if (copy.activeInHierarchy) foreach (MonoBehaviour mb in created) if (mb.owner.activeInHierarchy) Wake(mb);
-			return original is GameObject ? (Object)copy : (Object)map[original];
+			return original is GameObject ? copy : (Object)map[original];
 		}
 
 		static GameObject CopyTree(GameObject src, Dictionary<object, object> map, List<MonoBehaviour> created)
