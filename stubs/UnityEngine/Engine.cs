@@ -66,7 +66,7 @@ namespace UnityEngine
 			object r;
 			try { r = m.Invoke(c, a); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return; }
-			if (r is IEnumerator e2 && c is MonoBehaviour mb) mb.StartCoroutine(e2);
+			if (r is IEnumerator routine && c is MonoBehaviour mb) mb.StartCoroutine(routine);
 		}
 
 		internal static Component AddComponentInternal(GameObject g, Type t)
@@ -364,7 +364,7 @@ namespace UnityEngine
 			if (rotation.HasValue) copy.transform.rotation = rotation.Value;
 			if (buildingScene != null) { copy.sceneValue = buildingScene; pendingAwake.AddRange(created); }
 			else if (copy.activeInHierarchy) foreach (MonoBehaviour mb in created) if (mb.owner.activeInHierarchy) Wake(mb);
-			return original is GameObject ? (Object)copy : (Object)map[original];
+			return original is GameObject ? copy : (Object)map[original];
 		}
 
 		static GameObject CopyTree(GameObject src, Dictionary<object, object> map, List<MonoBehaviour> created)
@@ -529,9 +529,9 @@ namespace UnityEngine
 						.SelectMany(g => g.components).Where(t.IsInstanceOfType).ToArray();
 					if (found.Length == 1) return found[0];
 				}
-				GameObject g2 = Child(owner, name);
-				if (t == typeof(Transform) || t == typeof(RectTransform)) return g2.transform;
-				Component c = g2.AddComponent(t.IsAbstract ? ConcreteFor(t) : t);
+				GameObject child = Child(owner, name);
+				if (t == typeof(Transform) || t == typeof(RectTransform)) return child.transform;
+				Component c = child.AddComponent(t.IsAbstract ? ConcreteFor(t) : t);
 				if (c is MonoBehaviour) Wire(c);
 				return c;
 			}
