@@ -329,7 +329,7 @@ public class CTutorial : MonoBehaviour, IPermanentData {
 
         switch (checkConditionType) {
         	case "player-level-prop": {
-        		CPlayerProp propAtLevel = DPlayerProp.AnyPropWithLevel(CPlayer.instance.level);
+        		CPlayerPropValue propAtLevel = DPlayerProp.AnyPropWithLevel(CPlayer.instance.level);
 		        if (propAtLevel != null) {
 					GoToNextProgress();
 				} else {

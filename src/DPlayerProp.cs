@@ -1,4 +1,3 @@
-global using CPlayerProp = CPlayerPropValue;
 using System.Collections.Generic;
 using System.Linq;
 
