@@ -6,35 +6,35 @@ public class CCalcUtil
 {
     public static int GetRandomWithRounding(int minVal, int maxVal, int rounding)
     {
-        int test1 = (maxVal - minVal) / rounding;
+        int stepCount = (maxVal - minVal) / rounding;
 
         // + 1 since we will erase a fraction when rounding, getting zero: 10 / 15 = 0
-        int test2 = UnityEngine.Random.Range(0, test1 + 1);
+        int step = UnityEngine.Random.Range(0, stepCount + 1);
 
-        int test3 = minVal + test2 * rounding;
+        int value = minVal + step * rounding;
 
-        if (test3 > maxVal)
+        if (value > maxVal)
         {
-            test3 = maxVal;
+            value = maxVal;
         }
 
-        return test3;
+        return value;
     }
 
     public static double GetRandomWithRounding(double minVal, double maxVal, double rounding)
     {
-        double test1 = (maxVal - minVal) / rounding;
+        double stepCount = (maxVal - minVal) / rounding;
 
         // + 1 since we will erase a fraction when rounding, getting zero: 10 / 15 = 0
-        double test2 = UnityEngine.Random.Range(0, (int)(test1 + 1));
+        double step = UnityEngine.Random.Range(0, (int)(stepCount + 1));
 
-        double test3 = minVal + test2 * rounding;
+        double value = minVal + step * rounding;
 
-        if (test3 > maxVal)
+        if (value > maxVal)
         {
-            test3 = maxVal;
+            value = maxVal;
         }
 
-        return test3;
+        return value;
     }
 }
