@@ -162,8 +162,8 @@ public class CChat : MonoBehaviour, IPermanentData {
 				pickChatIdList = DChat.GetChatIdList(0);
 			}
 			//select random key
-			int chatCount = (int)UnityEngine.Random.Range(0, pickChatIdList.Count);
-			selectedKey = pickChatIdList[chatCount];
+			int chatIndex = UnityEngine.Random.Range(0, pickChatIdList.Count);
+			selectedKey = pickChatIdList[chatIndex];
 		}
 		else{
 			selectedKey = desiredKey;
