@@ -20,10 +20,10 @@ internal class CCriticalLoveSprite : CLoveSprite
 
         this.pathToTarget = pathToTarget;
 
-        Vector3 duration = transform.localPosition/100f + pathDelay;
-        duration.z = 0f;
+        Vector3 pathDelayTarget = transform.localPosition/100f + pathDelay;
+        pathDelayTarget.z = 0f;
 
-        LeanTween.move(gameObject, duration, delayTime).
+        LeanTween.move(gameObject, pathDelayTarget, delayTime).
             setOnUpdate(DelayUpdate).
             setEase(LeanTweenType.easeOutQuint).
             setOnComplete(DelayComplete);

@@ -19,9 +19,9 @@ internal class CCriticalLoveText : CLoveText
     public override void StartAnimation(Vector3 pathDelay)
     {
         ResetAnimation();
-        Vector3 duration = transform.localPosition/100f + pathDelay;
-        duration.z = 0f;
-        LeanTween.move(gameObject, duration, delayTime).
+        Vector3 pathDelayTarget = transform.localPosition/100f + pathDelay;
+        pathDelayTarget.z = 0f;
+        LeanTween.move(gameObject, pathDelayTarget, delayTime).
             setEase(LeanTweenType.easeOutQuint).
             setOnComplete(DelayComplete);
     }
