@@ -87,7 +87,7 @@ public class CLovePooler : MonoBehaviour
         return pathDelay;
     }
 
-    private Vector3[] GeneratePathTarget(Vector3 startingPoint, float random1Min, float random1Max, float random2, bool isViewerLove = false)
+    private Vector3[] GeneratePathTarget(Vector3 startingPoint, float middleFactorMin, float middleFactorMax, float maxAngle, bool isViewerLove = false)
     {
         Vector3[] targets = new Vector3[4];
 
@@ -98,11 +98,11 @@ public class CLovePooler : MonoBehaviour
         else
             targets[3] = viewerTargetPosition;
 
-        targets[1] = (targets[0] + targets[3])*UnityEngine.Random.Range(random1Min, random1Max);
+        targets[1] = (targets[0] + targets[3])*UnityEngine.Random.Range(middleFactorMin, middleFactorMax);
        
         float rx = targets[3].x - targets[0].x;
         float ry = targets[3].y - targets[0].y;
-        float angle = UnityEngine.Random.Range(-random2, random2);
+        float angle = UnityEngine.Random.Range(-maxAngle, maxAngle);
 
         if(rx>0)
         {
