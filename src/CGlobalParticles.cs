@@ -11,7 +11,7 @@ public class CGlobalParticles : MonoBehaviour
         int childCount = transform.childCount;
         for(int i = 0; i < childCount; ++i)
         {
-            Transform child = transform.GetChild(i).transform;
+            Transform child = transform.GetChild(i);
             int childCountOfChild = child.childCount;
             List<ParticleSystem> particleList = new List<ParticleSystem>();
             for(int j = 0; j < childCountOfChild; ++j)
