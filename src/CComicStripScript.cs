@@ -48,9 +48,8 @@ public class CComicStripScript : MonoBehaviour {
 				}
 			}
 		}else{
-			bool redirectTouched = false;
-			redirectTouched = Input.touchCount > 0;
-			animator.speed = redirectTouched ? fastSpeed : slowSpeed;
+			bool isTouching = Input.touchCount > 0;
+			animator.speed = isTouching ? fastSpeed : slowSpeed;
 		}
 	}
 
