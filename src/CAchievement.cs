@@ -33,16 +33,16 @@ public class CAchievement : MonoBehaviour, IPermanentData
 
 	public void CollectAchievementReward(string achKey)
 	{
-		CAchievementProgress process = achievementList[achKey];
+		CAchievementProgress achProgress = achievementList[achKey];
 		CAchievementValue value = DAchievement.achievementTable[new CAchievementKey(achKey)];
-		if (process.starValue >= MAX_STAR_VALUE || process.progress < value.amounts[process.starValue])
+		if (achProgress.starValue >= MAX_STAR_VALUE || achProgress.progress < value.amounts[achProgress.starValue])
 		{
 			return;
 		}
 
-		CBonus.instance.AddPendingBonus("achievement", achKey, "gem+", value.rewards[process.starValue]);
+		CBonus.instance.AddPendingBonus("achievement", achKey, "gem+", value.rewards[achProgress.starValue]);
 		CBonus.instance.StartProcessPendingBonus();
-		process.starValue++;
+		achProgress.starValue++;
 		RefreshCompletedKeys();
 		SaveData();
 	}
@@ -57,10 +57,10 @@ public class CAchievement : MonoBehaviour, IPermanentData
 		achCompletedKeys.Clear();
 		foreach (KeyValuePair<CAchievementKey, CAchievementValue> item in DAchievement.achievementTable)
 		{
-			CAchievementProgress process = achievementList[item.Key.id];
-			if (process.starValue < MAX_STAR_VALUE && process.progress >= item.Value.amounts[process.starValue])
+			CAchievementProgress achProgress = achievementList[item.Key.id];
+			if (achProgress.starValue < MAX_STAR_VALUE && achProgress.progress >= item.Value.amounts[achProgress.starValue])
 			{
-				achCompletedKeys.Add(item.Key, process);
+				achCompletedKeys.Add(item.Key, achProgress);
 			}
 		}
 	}
@@ -166,9 +166,9 @@ public class CAchievement : MonoBehaviour, IPermanentData
 		{
 			string id = keyCollection[i].Substring(keyCollection[i].IndexOf("_") + 1);
 			string[] values = data[keyCollection[i]].Split('|');
-			CAchievementProgress process = new CAchievementProgress(Convert.ToDouble(values[1]));
-			process.starValue = Convert.ToInt32(values[0]);
-			achievementList[id] = process;
+			CAchievementProgress achProgress = new CAchievementProgress(Convert.ToDouble(values[1]));
+			achProgress.starValue = Convert.ToInt32(values[0]);
+			achievementList[id] = achProgress;
 		}
 		RefreshCompletedKeys();
 	}
