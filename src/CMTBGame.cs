@@ -165,11 +165,8 @@ public class CMTBGame : CBaseMiniGame {
         n = miniGameRewardValues.Count;
         for (i = 0; i < n; i++) {
             if (miniGameRewardValues[i].rewardID.Contains(",")) {
-                var spl = miniGameRewardValues[i].rewardID.Split(',');
-                int j, k;
-                k = spl.Length;
-                j = Random.Range(0, k);
-                _miniGameRewards.Add(System.Convert.ToInt32(spl[j]));
+                var rewardIDs = miniGameRewardValues[i].rewardID.Split(',');
+                _miniGameRewards.Add(System.Convert.ToInt32(rewardIDs[Random.Range(0, rewardIDs.Length)]));
             }
             else {
                 _miniGameRewards.Add(System.Convert.ToInt32(miniGameRewardValues[i].rewardID));
@@ -436,7 +433,7 @@ public class CMTBGame : CBaseMiniGame {
             playerPose = _playerPoses.Substring(i, 1);
             dancerPose = _dancerPoses.Substring(i, 1);
 
-            if ((string.Equals(playerPose, dancerPose))) {
+            if (string.Equals(playerPose, dancerPose)) {
                 score++;
             }
         }
