@@ -54,13 +54,13 @@ public class CConverter
 	/* "1h 05m" from an hour up, else "04m 09s" */
 	public static string ToTimeFormat(int seconds)
 	{
-		int hours = seconds / 3600;
-		int minutes = (seconds % 3600) / 60;
+		int hours = seconds / CConst.cSecondPerHour;
+		int minutes = (seconds % CConst.cSecondPerHour) / CConst.cSecondPerMinute;
 		if (hours > 0)
 		{
 			return string.Format("{0}h {1:00}m", hours, minutes);
 		}
-		return string.Format("{0:00}m {1:00}s", minutes, seconds % 60);
+		return string.Format("{0:00}m {1:00}s", minutes, seconds % CConst.cSecondPerMinute);
 	}
 
 	public static string ToTimeFormat(TimeSpan timeSpan)
