@@ -127,17 +127,17 @@ public class CLoveBottle : MonoBehaviour, IPermanentData
 		
 		if (notifCheck)
 		{
-			string notifAmount = string.Empty;
+			string notifText = string.Empty;
 			if (CBonus.instance.perkBonusList["perks09"] > 0)
 			{
-				notifAmount = CLocalization.instance.GetStringWithID(loveBottleNotifId);
+				notifText = CLocalization.instance.GetStringWithID(loveBottleNotifId);
 			}
 			else
 			{
-				notifAmount = CLocalization.instance.GetStringWithID(loveBottleNotifUnlimitId);
+				notifText = CLocalization.instance.GetStringWithID(loveBottleNotifUnlimitId);
 			}
 			
-			notifAmount = notifAmount.Replace("[Amount]", CConverter.ToFormatString(GetLoveBottleMaxOfflineCapacity(false), 2, false));
+			notifText = notifText.Replace("[Amount]", CConverter.ToFormatString(GetLoveBottleMaxOfflineCapacity(false), 2, false));
 			
 			UnregisterOfflineEarningNotif();
 			
@@ -149,7 +149,7 @@ public class CLoveBottle : MonoBehaviour, IPermanentData
 			}
 			
 			LocalNotification.SendNotification(OFFLINE_EARNING_NOTIF_ID, totalOfflineDuration,
-				"Bunbu Dance Tour", notifAmount, new Color32(128, 128, 128, 1), true, false, true, "notify_icon_big",
+				"Bunbu Dance Tour", notifText, new Color32(128, 128, 128, 1), true, false, true, "notify_icon_big",
 				LocalNotification.NotificationExecuteMode.Exact);
 		}
 	}
