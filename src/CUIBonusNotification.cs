@@ -94,9 +94,6 @@ public class CUIBonusNotification : MonoBehaviour, IPermanentData {
 		}
 	}
 
-	void Start() {
-	}
-
 	public void RemoveSuperstarBonus(string type) {
 		bonusNotificationList.RemoveAll(b => b.isSuperstarEffect && b.type == type);
 	}
