@@ -6,7 +6,7 @@ using System.Linq;
 public class CLocalization : MonoBehaviour
 {
 	public static CLocalization instance = null;
-	public enum InstanceID { JOB_OFFER_POPUP = 328000 }
+	public enum InstanceID { JOB_OFFER_POPUP = 326000 }
 	
 	public string activeLanguage;
 	public Dictionary<int, bool> contentGroups = new Dictionary<int, bool>();

@@ -111,6 +111,8 @@ public class BonusTests
 	public void JobOfferShowsAcceptsAndCountsDaily()
 	{
 		Host h = StartGameplay(3);
+		// the buy-gem popup seen first keeps its own localized flag
+		h.Do("call CUIMenuBuyGem.InitializeBuyGemPopup True");
 		// a showing chat holds the offer back: the player declines chats meanwhile
 		for (int i = 0; i < 100 && !CJobOffer.instance.uiJobOfferScript.offerIcon.activeSelf; i++)
 		{
@@ -126,6 +128,7 @@ public class BonusTests
 		string offerId = CJobOffer.instance.offerId;
 		Assert.True(CJobOffer.instance.uiJobOfferPopupScript.gameObject.activeSelf);
 		Assert.Equal(1, CJobOffer.instance.GetOfferCounter(offerId));
+		Assert.Equal("Job offer", CJobOffer.instance.uiJobOfferPopupScript.popupTitle.text);
 		COfferMasterValue offer = DOfferMaster.offerMasterTable[new COfferMasterKey(offerId)];
 
 		h.Do("call CUIJobOfferPopup.AcceptButtonPointerUp");
